@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public class MapData {
+    public int index;
+    public string name;
+}
