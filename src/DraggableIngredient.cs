@@ -224,7 +224,7 @@ public class DraggableIngredient : UnityEngine.MonoBehaviour, UnityEngine.EventS
             }
             if (ControllerManager.IsGamepadEnabled())
             {
-                UnityEngine.Object.FindObjectOfType<BlendsManager>().GamepadGetFocus(gameObject, restorePreviousTarget: false);
+                UnityEngine.Object.FindObjectOfType<BlendsManager>().GamepadGetFocus(gameObject, animate: false);
             }
             return;
         }
@@ -331,7 +331,7 @@ public class DraggableIngredient : UnityEngine.MonoBehaviour, UnityEngine.EventS
     {
         // The tooltip timer only counts while input is on, the icon is at home and its outline is
         // showing; any other state resets it.
-        if (!UnityEngine.Object.FindObjectOfType<InputManager>().IsInputDisabled(keyboard: false) && toolTip && transform.parent == parent && outline != null && outline.activeSelf && outline.transform.parent == transform)
+        if (!UnityEngine.Object.FindObjectOfType<InputManager>().IsInputDisabled(ignoreBackgrounds: false) && toolTip && transform.parent == parent && outline != null && outline.activeSelf && outline.transform.parent == transform)
         {
             toolTipTimer += UnityEngine.Time.deltaTime;
             if (toolTipTimer > toolTipMouseOverTime)

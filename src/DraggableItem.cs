@@ -311,7 +311,7 @@ public class DraggableItem : MonoBehaviour, IDragHandler
 					else
 					{
 						GetComponent<Icon>().Unselect();
-						FadeInfo fadeInfo = new FadeInfo(enter: true, disableInputFromLeaveToEnterScreen: true);
+						FadeInfo fadeInfo = new FadeInfo(fadeIn: true, enableAfterFadeIn: true);
 						fadeInfo.fadingObjects.Add(gameObject);
 						fadeInfo.duration = 0.25f;
 						StartCoroutine(FindObjectOfType<FadeManager>().Fade(fadeInfo));
@@ -326,7 +326,7 @@ public class DraggableItem : MonoBehaviour, IDragHandler
 
 	private System.Collections.IEnumerator FadeIconInItemSlot()
 	{
-		FadeInfo fadeInfo = new FadeInfo(true, disableInputFromLeaveToEnterScreen: true);
+		FadeInfo fadeInfo = new FadeInfo(true, enableAfterFadeIn: true);
 		fadeInfo.fadingObjects.Add(gameObject);
 		fadeInfo.duration = 0.25f;
 		yield return StartCoroutine(FindObjectOfType<FadeManager>().Fade(fadeInfo));

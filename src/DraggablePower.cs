@@ -265,7 +265,7 @@ public class DraggablePower : MonoBehaviour, IDragHandler
 					// Powers are never consumed: after the shrink they always fade back into their
 					// slot.
 					GetComponent<Icon>().Unselect();
-					FadeInfo fadeInfo = new FadeInfo(enter: true, disableInputFromLeaveToEnterScreen: true);
+					FadeInfo fadeInfo = new FadeInfo(fadeIn: true, enableAfterFadeIn: true);
 					fadeInfo.fadingObjects.Add(gameObject);
 					fadeInfo.duration = 0.25f;
 					StartCoroutine(FindObjectOfType<FadeManager>().Fade(fadeInfo));
@@ -277,7 +277,7 @@ public class DraggablePower : MonoBehaviour, IDragHandler
 
 	private System.Collections.IEnumerator FadeIconInPowerSlot()
 	{
-		FadeInfo fadeInfo = new FadeInfo(true, disableInputFromLeaveToEnterScreen: true);
+		FadeInfo fadeInfo = new FadeInfo(true, enableAfterFadeIn: true);
 		fadeInfo.fadingObjects.Add(gameObject);
 		fadeInfo.duration = 0.25f;
 		yield return StartCoroutine(FindObjectOfType<FadeManager>().Fade(fadeInfo));

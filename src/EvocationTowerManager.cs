@@ -80,7 +80,7 @@ public class EvocationTowerManager : MonoBehaviour
 			spiritsToPlace.Add(i);
 		}
 		// Fade all crown spirits
-		FadeInfo fadeInfo = new FadeInfo(enabled:true, duration:0.5f);
+		FadeInfo fadeInfo = new FadeInfo(fadeIn:true, duration:0.5f);
 		fadeInfo.fadeIn = false;
         fadeInfo.duration = 0.25f;
 		if (okButton.activeSelf)
@@ -551,7 +551,7 @@ public class EvocationTowerManager : MonoBehaviour
 
 		Transform spiritPlaced = GetSpiritPlaced(selectedTower);
 
-		FadeInfo fadeInfo = new FadeInfo(enabled:true, duration:0.5f);
+		FadeInfo fadeInfo = new FadeInfo(fadeIn:true, duration:0.5f);
 
 		// The reset button fades in only on the first placement of a round, while all 6 planets
 		// are still waiting.
@@ -630,7 +630,7 @@ public class EvocationTowerManager : MonoBehaviour
 		FindObjectOfType<GameScreen>().towersHighlight.SetActive(false);
 		FindObjectOfType<SfxsPlayer>().Play(SfxsPlayer.AudioClipId.ICON_RELEASE);
 
-		FadeInfo fadeInfo = new FadeInfo(enabled:true, duration:0.5f);
+		FadeInfo fadeInfo = new FadeInfo(fadeIn:true, duration:0.5f);
 		fadeInfo.fadingObjects.Add(spiritToPlace);
 		fadeInfo.fadingObjects.Add(spiritToPlace.transform.GetChild(0).gameObject);
 		fadeInfo.duration = 0.5f;
@@ -660,7 +660,7 @@ public class EvocationTowerManager : MonoBehaviour
 	/// </summary>
 	private IEnumerator Show()
 	{
-		FadeInfo fadeInfo = new FadeInfo(enabled:true, duration:0.5f);
+		FadeInfo fadeInfo = new FadeInfo(fadeIn:true, duration:0.5f);
 		fadeInfo.duration = 0.25f;
 		fadeInfo.fadingObjects.Add(okButton);
 		yield return FindObjectOfType<FadeManager>().Fade(fadeInfo);
@@ -844,7 +844,7 @@ public class EvocationTowerManager : MonoBehaviour
 				shakeCurrentMagnitude = shakeMagnitude;
 
 				yield return new WaitForSeconds(0.25f);
-				FadeInfo fadeInfo = new FadeInfo(enabled:true, duration:0.5f);
+				FadeInfo fadeInfo = new FadeInfo(fadeIn:true, duration:0.5f);
 				fadeInfo.fadeIn = false;
         		fadeInfo.duration = 0.25f; 
 				for  (int i = 0; i < spirits.Count; ++i)
@@ -969,7 +969,7 @@ public class EvocationTowerManager : MonoBehaviour
 				newSpiritToPlace.GetComponent<Icon>().icon = planets[currentPlanetIndex];
 				newSpiritToPlace.GetComponent<Icon>().selectedIcon = selectedPlanets[currentPlanetIndex];
 
-				FadeInfo fadeInfo = new FadeInfo(enabled:true, duration:0.5f);
+				FadeInfo fadeInfo = new FadeInfo(fadeIn:true, duration:0.5f);
 				fadeInfo.fadeIn = false;
 				fadeInfo.fadingObjects.Add(resetButton);
 				fadeInfo.fadingObjects.Add(okButton);

@@ -259,7 +259,7 @@ public class IngredientIconsManager : MonoBehaviour
 
                 if (FindObjectOfType<GameScreen>().CurrentPage() == PageType.INGREDIENTS)
                 {
-                    FadeInfo fadeInfo = new FadeInfo(true, 0.25f, ignoreBlend: true);
+                    FadeInfo fadeInfo = new FadeInfo(true, 0.25f, enableAfterFadeIn: true);
                     fadeInfo.fadingObjects.Add(icon.gameObject);
                     StartCoroutine(FindObjectOfType<FadeManager>().Fade(fadeInfo));
                 }
@@ -284,7 +284,7 @@ public class IngredientIconsManager : MonoBehaviour
 
                 if (FindObjectOfType<GameScreen>().CurrentPage() == PageType.INGREDIENTS)
                 {
-                    FadeInfo fadeInfo = new FadeInfo(true, 0.25f, ignoreBlend: true);
+                    FadeInfo fadeInfo = new FadeInfo(true, 0.25f, enableAfterFadeIn: true);
                     fadeInfo.fadingObjects.Add(icon.gameObject);
                     StartCoroutine(FindObjectOfType<FadeManager>().Fade(fadeInfo));
                 }

@@ -25,16 +25,6 @@ public class LocalizableTexts
     public List<string> controls;
 }
 
-/// <summary>
-/// Picks a font role; GetLocalizableFont maps each role to a font per language.
-/// </summary>
-public enum FontId
-{
-    NORMAL,
-    MENU_ITEM,
-    TITLE
-}
-
 public class LocalizableTextsManager : MonoBehaviour
 {
     public TMP_FontAsset[] fonts;
