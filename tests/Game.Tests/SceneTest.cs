@@ -18,8 +18,20 @@ public abstract class SceneTest : IDisposable
         Application.persistentDataPath = dataPath;
     }
 
+    /// <summary>
+    /// Loads the scene and plays frames until the start-up has brought the title screen up.
+    /// </summary>
+    protected Scene StartUp()
+    {
+        Scene scene = Scene.Build();
+        scene.Start();
+        Xunit.Assert.True(Frames.RunUntil(() => !scene.screenManager.fadingScreen.activeSelf && !scene.inputManager.IsInputDisabled()));
+        return scene;
+    }
+
     public void Dispose()
     {
+        Xunit.Assert.Empty(Frames.errors);
         Frames.Reset();
         Directory.Delete(dataPath, true);
     }
