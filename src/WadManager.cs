@@ -96,6 +96,7 @@ public class WadManager : MonoBehaviour
 
                 slots[i] = slot;
             }
+            slots = Directory.GetFiles(GetWadPath(), "*.wad");
         }
     }
 
@@ -106,7 +107,7 @@ public class WadManager : MonoBehaviour
 
     public string CreateFileName()
     {
-        return GetWadPath() + string.Format(@"\{0}.wad", Guid.NewGuid());
+        return GetWadPath() + string.Format("/{0}.wad", Guid.NewGuid());
     }
 
     public void SetCurrentSlot(int index)
@@ -184,7 +185,7 @@ public class WadManager : MonoBehaviour
 
     public bool IsFileEmpty(int index)
     {
-        string path = Directory.GetFiles(GetWadPath())[index];
+        string path = Directory.GetFiles(GetWadPath(), "*.wad")[index];
         return IsFileEmpty(path);
     }
 
