@@ -29,6 +29,15 @@ public abstract class SceneTest : IDisposable
         return scene;
     }
 
+    /// <summary>
+    /// Ends this run of the game, as quitting the player would, keeping the persistentDataPath.
+    /// </summary>
+    protected void Restart()
+    {
+        Xunit.Assert.Empty(Frames.errors);
+        Frames.Reset();
+    }
+
     public void Dispose()
     {
         Xunit.Assert.Empty(Frames.errors);

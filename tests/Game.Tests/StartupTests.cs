@@ -31,7 +31,7 @@ public class StartupTests : SceneTest
         first.optionsPage.Settings().language = 1;
         first.optionsPage.Settings().fullScreenOn = false;
         first.optionsPage.SaveCurrentSettings();
-        Frames.Reset();
+        Restart();
 
         Scene second = StartUp();
 

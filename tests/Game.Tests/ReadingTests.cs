@@ -1,0 +1,188 @@
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+public class ReadingTests : SceneTest
+{
+    protected GameScene game;
+
+    protected GameScene NewGame()
+    {
+        game = GameScene.Build();
+        game.Start();
+        Assert.True(Frames.RunUntil(() => !game.scene.screenManager.fadingScreen.activeSelf && !game.scene.inputManager.IsInputDisabled()));
+        game.scene.titleScreen.pageLeft.menuItems[0].GetComponent<TextItem>().Click();
+        Assert.True(Frames.RunUntil(() => game.scene.fileSelectionPage.texts[0].activeSelf && !game.scene.inputManager.IsInputDisabled()));
+        game.scene.fileSelectionPage.texts[0].GetComponent<TextItem>().Click();
+        Settle();
+        return game;
+    }
+
+    /// <summary>
+    /// Plays frames until input has stayed enabled for a second, the end of a chain of fades.
+    /// </summary>
+    protected void Settle()
+    {
+        float enabledFor = 0;
+        Assert.True(Frames.RunUntil(() =>
+        {
+            enabledFor = game.scene.inputManager.IsInputDisabled() ? 0 : enabledFor + Frames.step;
+            return enabledFor >= 1;
+        }));
+    }
+
+    protected string[] Choices()
+    {
+        return game.pageLeft.choicesTexts.Where(c => c.activeSelf).Select(c => c.GetComponent<TextMeshProUGUI>().text).ToArray();
+    }
+
+    protected string LeftText()
+    {
+        return game.pageLeft.dropCapTextTop.activeSelf ? game.pageLeft.dropCapTextTop.GetComponent<TextMeshProUGUI>().text : game.pageLeft.paragraphText.GetComponent<TextMeshProUGUI>().text;
+    }
+
+    protected void Choose(string title)
+    {
+        game.pageLeft.choicesTexts.First(c => c.activeSelf && c.GetComponent<TextMeshProUGUI>().text == title).GetComponent<TextItem>().Click();
+        Settle();
+    }
+
+    protected void TurnPage(GameObject selector)
+    {
+        selector.GetComponent<Icon>().Click();
+        Settle();
+    }
+
+    static string Text(GameObject gameObject)
+    {
+        return gameObject.GetComponent<TextMeshProUGUI>().text;
+    }
+
+    [Fact]
+    public void NewGameShowsThePrologueWithItsDropCapAndChoices()
+    {
+        NewGame();
+
+        Assert.Equal(0, game.gameScreen.CurrentParagraphIndex());
+        Assert.Equal("O", game.pageLeft.dropCap.GetComponent<UnityEngine.UI.Image>().sprite.name);
+        Assert.Equal("nce upon a time the book opened by itself.", LeftText());
+        Assert.Equal(new[] { "The library", "The well", "The special pages", "The table", "The drawn map" }, Choices());
+        Assert.False(game.pageRight.gameObject.activeSelf);
+        Assert.Same(game.scene.musicPlayer.musics[1], game.scene.musicPlayer.source2.clip);
+    }
+
+    [Fact]
+    public void FollowingAChoiceShowsItsParagraphAndAOneShotChoiceGoesOnceShown()
+    {
+        NewGame();
+
+        Choose("The well");
+
+        Assert.Equal(11, game.gameScreen.CurrentParagraphIndex());
+        Assert.Equal("ater echoes far below.", LeftText());
+        Assert.Equal(new[] { "The prologue", "The library" }, Choices());
+        Assert.False(game.pageRight.gameObject.activeSelf);
+
+        Choose("The prologue");
+
+        Assert.Equal(new[] { "The library", "The special pages", "The table", "The drawn map" }, Choices());
+    }
+
+    [Fact]
+    public void PagesTurnBothWaysAndChoicesWaitForTheLastPage()
+    {
+        NewGame();
+        Choose("The library");
+        Assert.Empty(Choices());
+        Assert.True(game.pageLeft.pageSelectorRight.activeSelf);
+
+        TurnPage(game.pageLeft.pageSelectorRight);
+        Assert.Equal("Dust falls from the highest books.", Text(game.pageLeft.paragraphText));
+        Assert.Empty(Choices());
+
+        TurnPage(game.pageLeft.pageSelectorLeft);
+        Assert.Equal("ong shelves rise into the dark.", LeftText());
+
+        TurnPage(game.pageLeft.pageSelectorRight);
+        TurnPage(game.pageLeft.pageSelectorRight);
+        Assert.Equal("The way goes on between the shelves.", Text(game.pageLeft.paragraphText));
+        Assert.Equal(new[] { "The prologue", "The well", "The special pages" }, Choices());
+        Assert.False(game.pageLeft.pageSelectorRight.activeSelf);
+    }
+
+    [Fact]
+    public void SpecialPagesShowTheirElements()
+    {
+        NewGame();
+        Choose("The special pages");
+        Assert.Equal("A caption under the text", Text(game.pageLeft.specialText));
+        Assert.True(game.pageLeft.specialText.activeSelf);
+
+        TurnPage(game.pageLeft.pageSelectorRight);
+        Assert.True(game.pageLeft.planetsTable.activeSelf);
+        Assert.Equal("Planet", Text(game.pageLeft.planetsTable.transform.GetChild(0).gameObject));
+        Assert.Equal("Metal 6", Text(game.pageLeft.planetsTable.transform.GetChild(15).gameObject));
+        Assert.Equal("Exaltation 0", Text(game.pageLeft.planetsTable.transform.GetChild(25).gameObject));
+
+        TurnPage(game.pageLeft.pageSelectorRight);
+        Assert.False(game.pageLeft.planetsTable.activeSelf);
+        Assert.Same(game.pageLeft.fillerSprites[1], game.pageLeft.filler.GetComponent<UnityEngine.UI.Image>().sprite);
+        Assert.True(game.pageLeft.filler.activeSelf);
+
+        Assert.False(GlobalDataManager.HasIllustration(3));
+        TurnPage(game.pageLeft.pageSelectorRight);
+        Assert.Same(game.pageLeft.illustrationSprites[3], game.pageLeft.illustration.GetComponent<UnityEngine.UI.Image>().sprite);
+        Assert.True(game.pageLeft.illustration.activeInHierarchy);
+        Assert.True(GlobalDataManager.HasIllustration(3));
+
+        TurnPage(game.pageLeft.pageSelectorRight);
+        Assert.Equal("Carved words", Text(game.pageLeft.inscriptionText));
+        Assert.True(game.pageLeft.inscriptionText.activeSelf);
+
+        TurnPage(game.pageLeft.pageSelectorRight);
+        Assert.True(game.pageLeft.circle.activeSelf);
+        Assert.Equal("The circle", Text(game.pageLeft.circle.transform.GetChild(0).gameObject));
+        Assert.Equal(new[] { "The prologue" }, Choices());
+
+        Choose("The prologue");
+        Choose("The table");
+        TurnPage(game.pageLeft.pageSelectorRight);
+        Assert.True(game.pageLeft.table.activeSelf);
+        Assert.Equal("The table", Text(game.pageLeft.table.transform.GetChild(0).gameObject));
+        Assert.True(game.pageLeft.table.transform.GetChild(1).GetChild(0).GetChild(0).gameObject.activeSelf);
+
+        Choose("The prologue");
+        Choose("The drawn map");
+        Assert.True(game.pageLeft.map.activeSelf);
+        Assert.Equal("The map", Text(game.pageLeft.map.transform.GetChild(0).gameObject));
+    }
+
+    [Fact]
+    public void LastPageSavesTheSlotAndContinuingShowsTheSameParagraph()
+    {
+        NewGame();
+        Choose("The well");
+        Choose("The library");
+        TurnPage(game.pageLeft.pageSelectorRight);
+        TurnPage(game.pageLeft.pageSelectorRight);
+        Assert.False(game.scene.wadManager.IsFileEmpty(0));
+        Restart();
+
+        game = GameScene.Build();
+        game.Start();
+        Assert.True(Frames.RunUntil(() => !game.scene.screenManager.fadingScreen.activeSelf && !game.scene.inputManager.IsInputDisabled()));
+        game.scene.titleScreen.pageLeft.menuItems[0].GetComponent<TextItem>().Click();
+        Assert.True(Frames.RunUntil(() => game.scene.fileSelectionPage.texts[0].activeSelf && !game.scene.inputManager.IsInputDisabled()));
+        Assert.NotEqual("Empty", Text(game.scene.fileSelectionPage.texts[0]));
+        game.scene.fileSelectionPage.texts[0].GetComponent<TextItem>().Click();
+        Settle();
+
+        Assert.Equal(1, game.gameScreen.CurrentParagraphIndex());
+        Assert.Equal("ong shelves rise into the dark.", LeftText());
+        Assert.True(game.pageRight.gameObject.activeSelf);
+        TurnPage(game.pageLeft.pageSelectorRight);
+        TurnPage(game.pageLeft.pageSelectorRight);
+        Assert.Equal(new[] { "The prologue", "The special pages" }, Choices());
+    }
+}
