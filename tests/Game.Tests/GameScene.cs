@@ -133,7 +133,7 @@ public class GameScene
         Button("Icon", left.pageButton, screenObject, "PageButtonPressed", false);
         Picture("DisabledIcon", left.pageButton, false);
         Picture("Slot", left.pageButton, false);
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < 8; i++)
         {
             TextItem choice = Item("Choice " + i, page, screenObject, "Choice", false);
             left.choicesTexts.Add(choice.gameObject);
@@ -150,17 +150,64 @@ public class GameScene
         left.uiItems.Add(left.pageSelectorRight);
 
         left.blends = Picture("Blends", page, false).gameObject;
-        game.blendsManager = left.blends.AddComponent<BlendsManager>();
+        BuildBlends(game, left.blends, screenObject);
         left.clock = Picture("Clock", page, false).gameObject;
-        game.clock = left.clock.AddComponent<Clock>();
+        BuildClock(game, left.clock);
         left.evocationPlanet = Picture("Evocation Planet", page, false).gameObject;
         game.evocationPlanet = left.evocationPlanet.AddComponent<EvocationPlanetManager>();
+        game.evocationPlanet.toolTip = Tooltip("Planet Tooltip", left.evocationPlanet);
+        game.evocationPlanet.title = Text("Planet Title", left.evocationPlanet, true, 0, 400);
+        game.evocationPlanet.okButton = Button("Planet OK", left.evocationPlanet, left.evocationPlanet, "OkSelected", false, 0, -350).gameObject;
         left.evocationTower = Picture("Evocation Tower", page, false).gameObject;
         game.evocationTower = left.evocationTower.AddComponent<EvocationTowerManager>();
+        game.evocationTower.toolTip = Tooltip("Tower Tooltip", left.evocationTower);
+        game.evocationTower.title = Text("Tower Title", left.evocationTower, true, 0, 400);
+        game.evocationTower.okButton = Button("Tower OK", left.evocationTower, left.evocationTower, "OkSelected", false, 100, -350).gameObject;
+        game.evocationTower.resetButton = Button("Tower Reset", left.evocationTower, left.evocationTower, "ClickReset", false, -100, -350).gameObject;
         left.evocationName = Picture("Evocation Name", page, false).gameObject;
         game.evocationName = left.evocationName.AddComponent<EvocationNameManager>();
         left.evocationSeal = Picture("Evocation Seal", page, false).gameObject;
         game.evocationSeal = left.evocationSeal.AddComponent<EvocationSealManager>();
+    }
+
+    /// <summary>
+    /// The mortar: slot 0 takes the occult power, slots 1 and 2 the ingredients.
+    /// </summary>
+    static void BuildBlends(GameScene game, GameObject blends, GameObject screenObject)
+    {
+        BlendsManager manager = game.blendsManager = blends.AddComponent<BlendsManager>();
+        manager.slots = Many(3, i => Picture("Blend Slot " + i, blends, false, -150 + 150 * i, 0).gameObject);
+        manager.outlines = Many(3, i => Picture("Blend Outline " + i, manager.slots[i], false).gameObject);
+        manager.ghosts = Many(3, i => Picture("Blend Ghost " + i, manager.slots[i], false).gameObject);
+        manager.okButton = Button("Blend OK", blends, blends, "CreateBlend", false, 100, -250).gameObject;
+        manager.resetButton = Button("Blend Reset", blends, blends, "ResetIngredients", false, -100, -250).gameObject;
+        manager.filler = Picture("Blend Filler", blends, false, 0, 200).gameObject;
+        manager.title = Text("Blend Title", blends, false, 0, 400).gameObject;
+        manager.uiItems.AddRange(manager.slots);
+    }
+
+    /// <summary>
+    /// Three planets, each turned by the Hand on its child, with the labels of planets 0, 1 and 5.
+    /// </summary>
+    static void BuildClock(GameScene game, GameObject clockObject)
+    {
+        Clock clock = game.clock = clockObject.AddComponent<Clock>();
+        clockObject.GetComponent<RectTransform>().sizeDelta = new Vector2(600, 600);
+        GameObject Planet(string name)
+        {
+            GameObject planet = Node(name, clockObject);
+            Hand hand = Picture(name + " Hand", planet, true, 0, 150).gameObject.AddComponent<Hand>();
+            hand.clock = clockObject.GetComponent<RectTransform>();
+            hand.selected = new Sprite();
+            hand.unselected = new Sprite();
+            return planet;
+        }
+        clock.sun = Planet("Sun");
+        clock.moon = Planet("Moon");
+        clock.venus = Planet("Venus");
+        clock.sunIcon = Text("Sun Label", clockObject, true, -200, -300);
+        clock.moonIcon = Text("Moon Label", clockObject, true, 0, -300);
+        clock.venusIcon = Text("Venus Label", clockObject, true, 200, -300);
     }
 
     static GameObject PlanetsTable(GameObject parent)
@@ -214,7 +261,7 @@ public class GameScene
     }
 
     /// <summary>
-    /// A map with four locations: 0 and 1 visible, 2 unknown, 3 not yet shown; location i leads to
+    /// A map with four locations: 0, 1 and 2 visible, 2 unknown, 3 not yet shown; location i leads to
     /// paragraph 30 + 10 * map + i.
     /// </summary>
     static Map MapPage(int index, GameObject page)
@@ -240,7 +287,7 @@ public class GameScene
         buttons.methodName = "MapButtonClicked";
         map.mapLocations = Many(4, i => new MapLocation
         {
-            visible = i < 2,
+            visible = i < 3,
             unknown = i == 2,
             paragraphIndex = 30 + 10 * index + i,
             monkPosition = Node("Monk " + i, map.background, true, -300 + 200 * i, 100).transform,
@@ -248,7 +295,7 @@ public class GameScene
         });
         map.highlights = Many(4, i =>
         {
-            MapButton button = Picture("Location " + i, map.background, false, -300 + 200 * i, 0).gameObject.AddComponent<MapButton>();
+            MapButton button = Picture("Location " + i, map.background, true, -300 + 200 * i, 0).gameObject.AddComponent<MapButton>();
             button.icon = new Sprite { name = "Location " + i };
             button.selectedIcon = new Sprite { name = "Location Selected " + i };
             button.buttonsGroup = buttons;

@@ -3,62 +3,8 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-public class ReadingTests : SceneTest
+public class ReadingTests : GameTest
 {
-    protected GameScene game;
-
-    protected GameScene NewGame()
-    {
-        game = GameScene.Build();
-        game.Start();
-        Assert.True(Frames.RunUntil(() => !game.scene.screenManager.fadingScreen.activeSelf && !game.scene.inputManager.IsInputDisabled()));
-        game.scene.titleScreen.pageLeft.menuItems[0].GetComponent<TextItem>().Click();
-        Assert.True(Frames.RunUntil(() => game.scene.fileSelectionPage.texts[0].activeSelf && !game.scene.inputManager.IsInputDisabled()));
-        game.scene.fileSelectionPage.texts[0].GetComponent<TextItem>().Click();
-        Settle();
-        return game;
-    }
-
-    /// <summary>
-    /// Plays frames until input has stayed enabled for a second, the end of a chain of fades.
-    /// </summary>
-    protected void Settle()
-    {
-        float enabledFor = 0;
-        Assert.True(Frames.RunUntil(() =>
-        {
-            enabledFor = game.scene.inputManager.IsInputDisabled() ? 0 : enabledFor + Frames.step;
-            return enabledFor >= 1;
-        }));
-    }
-
-    protected string[] Choices()
-    {
-        return game.pageLeft.choicesTexts.Where(c => c.activeSelf).Select(c => c.GetComponent<TextMeshProUGUI>().text).ToArray();
-    }
-
-    protected string LeftText()
-    {
-        return game.pageLeft.dropCapTextTop.activeSelf ? game.pageLeft.dropCapTextTop.GetComponent<TextMeshProUGUI>().text : game.pageLeft.paragraphText.GetComponent<TextMeshProUGUI>().text;
-    }
-
-    protected void Choose(string title)
-    {
-        game.pageLeft.choicesTexts.First(c => c.activeSelf && c.GetComponent<TextMeshProUGUI>().text == title).GetComponent<TextItem>().Click();
-        Settle();
-    }
-
-    protected void TurnPage(GameObject selector)
-    {
-        selector.GetComponent<Icon>().Click();
-        Settle();
-    }
-
-    static string Text(GameObject gameObject)
-    {
-        return gameObject.GetComponent<TextMeshProUGUI>().text;
-    }
-
     [Fact]
     public void NewGameShowsThePrologueWithItsDropCapAndChoices()
     {
@@ -107,7 +53,7 @@ public class ReadingTests : SceneTest
         TurnPage(game.pageLeft.pageSelectorRight);
         TurnPage(game.pageLeft.pageSelectorRight);
         Assert.Equal("The way goes on between the shelves.", Text(game.pageLeft.paragraphText));
-        Assert.Equal(new[] { "The prologue", "The well", "The special pages" }, Choices());
+        Assert.Equal(new[] { "The prologue", "The well", "The special pages", "The cartographer" }, Choices());
         Assert.False(game.pageLeft.pageSelectorRight.activeSelf);
     }
 
@@ -169,20 +115,13 @@ public class ReadingTests : SceneTest
         Assert.False(game.scene.wadManager.IsFileEmpty(0));
         Restart();
 
-        game = GameScene.Build();
-        game.Start();
-        Assert.True(Frames.RunUntil(() => !game.scene.screenManager.fadingScreen.activeSelf && !game.scene.inputManager.IsInputDisabled()));
-        game.scene.titleScreen.pageLeft.menuItems[0].GetComponent<TextItem>().Click();
-        Assert.True(Frames.RunUntil(() => game.scene.fileSelectionPage.texts[0].activeSelf && !game.scene.inputManager.IsInputDisabled()));
-        Assert.NotEqual("Empty", Text(game.scene.fileSelectionPage.texts[0]));
-        game.scene.fileSelectionPage.texts[0].GetComponent<TextItem>().Click();
-        Settle();
+        ContinueGame();
 
         Assert.Equal(1, game.gameScreen.CurrentParagraphIndex());
         Assert.Equal("ong shelves rise into the dark.", LeftText());
         Assert.True(game.pageRight.gameObject.activeSelf);
         TurnPage(game.pageLeft.pageSelectorRight);
         TurnPage(game.pageLeft.pageSelectorRight);
-        Assert.Equal(new[] { "The prologue", "The special pages" }, Choices());
+        Assert.Equal(new[] { "The prologue", "The special pages", "The cartographer" }, Choices());
     }
 }
