@@ -17,17 +17,6 @@ public class ActionTests : GameTest
         Assert.True(game.pageRight.pageButtonIcons[tab].GetComponent<PageButton>().outline.activeSelf);
     }
 
-    void ReachTheCartographer()
-    {
-        NewGame(false);
-        Go("The library");
-        TurnPage(game.pageLeft.pageSelectorRight);
-        TurnPage(game.pageLeft.pageSelectorRight);
-        Go("The cartographer");
-        Assert.Empty(Choices());
-        PressActionButton();
-    }
-
     [Fact]
     public void RewardActionsFillThePlayerStateAndItsTabs()
     {

@@ -50,6 +50,20 @@ public abstract class GameTest : SceneTest
         Settle();
     }
 
+    /// <summary>
+    /// A new game read up to the paragraph whose action adds map 0, with the button pressed.
+    /// </summary>
+    protected void ReachTheCartographer()
+    {
+        NewGame(false);
+        Go("The library");
+        TurnPage(game.pageLeft.pageSelectorRight);
+        TurnPage(game.pageLeft.pageSelectorRight);
+        Go("The cartographer");
+        Assert.Empty(Choices());
+        PressActionButton();
+    }
+
     protected void Go(params string[] titles)
     {
         foreach (string title in titles)
