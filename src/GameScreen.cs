@@ -1351,6 +1351,16 @@ public class GameScreen : MonoBehaviour
             if (removedItem.oneShot)
             {
                 playerState.items.Remove(removedItem);
+                itemIconsManager.Refresh();
+                FadeInfo fadeInfo = new FadeInfo(true, 0.25f, true);
+                for (int i = 0; i < playerState.items.Count; ++i)
+                {
+                    if (!itemIconsManager.GetIcons()[i].gameObject.activeSelf)
+                    {
+                        fadeInfo.fadingObjects.Add(itemIconsManager.GetIcons()[i].gameObject);
+                    }
+                }
+                StartCoroutine(fadeManager.Fade(fadeInfo));
             }
             playerState.usedItems.Add(removedItem.index);
         }

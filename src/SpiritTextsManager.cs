@@ -155,8 +155,8 @@ public class SpiritTextsManager : MonoBehaviour {
         toolTipMiddle.gameObject.SetActive(true);
         toolTipRightSide.gameObject.SetActive(true);
         toolTipText.gameObject.SetActive(true);
-        // Uses PlayerState.powers in the same index order as the icons array.
-        toolTipText.text = FindObjectOfType<PlayerState>().powers[i].name;
+        // Icon i stands for power i, so the name is read by power id.
+        toolTipText.text = FindObjectOfType<DB>().powers[i].name;
         toolTipText.font = FindObjectOfType<LocalizableTextsManager>().GetLocalizableFont(FontId.NORMAL);
         Vector2 middleSize = toolTipMiddle.sizeDelta;
         // The middle width is set from preferredWidth after the new text and font are assigned, so

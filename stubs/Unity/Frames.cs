@@ -199,6 +199,7 @@ namespace UnityEngine
             {
                 source.Tick();
             }
+            Input.EndFrame();
         }
 
         public static void Run(float seconds)

@@ -144,6 +144,12 @@ namespace UnityEngine
             axes[axisName] = value;
         }
 
+        internal static void EndFrame()
+        {
+            Array.Clear(down);
+            Array.Clear(up);
+        }
+
         internal static void Reset()
         {
             Array.Clear(buttons);

@@ -405,6 +405,10 @@ public class GameScene
         spirits.simplifiedChineseSeals = Many(7, i => new Sprite());
         spirits.traditionalChineseSeals = Many(7, i => new Sprite());
         spirits.icons = Many(4, i => DraggableIcon<DraggablePower>("Power " + i, Picture("Power Slot " + i, root, true, -300 + 200 * i, -350).gameObject));
+        foreach (Icon icon in spirits.icons)
+        {
+            icon.GetComponent<DraggablePower>().outline = Picture("Power Outline", icon.gameObject, false).gameObject;
+        }
         spirits.toolTip = Tooltip("Power Tooltip", root);
         spirits.mouseIcons = Prompts("Power Mouse Prompts", root);
         spirits.gamepadIcons = Prompts("Power Gamepad Prompts", root);
