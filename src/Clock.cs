@@ -45,6 +45,7 @@ public class Clock : MonoBehaviour
         sunHand.zodiacIndex = 0;
         moonHand.zodiacIndex = 9;
         venusHand.zodiacIndex = 2;
+        Reset();
 
         // icons
         TMP_FontAsset localizableFont = FindObjectOfType<LocalizableTextsManager>().GetLocalizableFont(FontId.MENU_ITEM);

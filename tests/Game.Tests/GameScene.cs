@@ -184,6 +184,7 @@ public class GameScene
         manager.filler = Picture("Blend Filler", blends, false, 0, 200).gameObject;
         manager.title = Text("Blend Title", blends, false, 0, 400).gameObject;
         manager.uiItems.AddRange(manager.slots);
+        manager.blends = new[] { new Blend { occultPower = 1, ingredients = new[] { 2, 3 }, paragraphToUnlock = 56 } };
     }
 
     /// <summary>
@@ -193,18 +194,20 @@ public class GameScene
     {
         Clock clock = game.clock = clockObject.AddComponent<Clock>();
         clockObject.GetComponent<RectTransform>().sizeDelta = new Vector2(600, 600);
-        GameObject Planet(string name)
+        GameObject Planet(string name, float angle)
         {
             GameObject planet = Node(name, clockObject);
+            planet.transform.localEulerAngles = new Vector3(0, 0, angle);
             Hand hand = Picture(name + " Hand", planet, true, 0, 150).gameObject.AddComponent<Hand>();
             hand.clock = clockObject.GetComponent<RectTransform>();
             hand.selected = new Sprite();
             hand.unselected = new Sprite();
             return planet;
         }
-        clock.sun = Planet("Sun");
-        clock.moon = Planet("Moon");
-        clock.venus = Planet("Venus");
+        clock.sun = Planet("Sun", 10);
+        clock.moon = Planet("Moon", -80);
+        clock.venus = Planet("Venus", 70);
+        clock.paragraphToUnlock = 58;
         clock.sunIcon = Text("Sun Label", clockObject, true, -200, -300);
         clock.moonIcon = Text("Moon Label", clockObject, true, 0, -300);
         clock.venusIcon = Text("Venus Label", clockObject, true, 200, -300);
