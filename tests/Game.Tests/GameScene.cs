@@ -154,20 +154,124 @@ public class GameScene
         left.clock = Picture("Clock", page, false).gameObject;
         BuildClock(game, left.clock);
         left.evocationPlanet = Picture("Evocation Planet", page, false).gameObject;
-        game.evocationPlanet = left.evocationPlanet.AddComponent<EvocationPlanetManager>();
-        game.evocationPlanet.toolTip = Tooltip("Planet Tooltip", left.evocationPlanet);
-        game.evocationPlanet.title = Text("Planet Title", left.evocationPlanet, true, 0, 400);
-        game.evocationPlanet.okButton = Button("Planet OK", left.evocationPlanet, left.evocationPlanet, "OkSelected", false, 0, -350).gameObject;
+        BuildEvocationPlanet(game, left.evocationPlanet);
         left.evocationTower = Picture("Evocation Tower", page, false).gameObject;
-        game.evocationTower = left.evocationTower.AddComponent<EvocationTowerManager>();
-        game.evocationTower.toolTip = Tooltip("Tower Tooltip", left.evocationTower);
-        game.evocationTower.title = Text("Tower Title", left.evocationTower, true, 0, 400);
-        game.evocationTower.okButton = Button("Tower OK", left.evocationTower, left.evocationTower, "OkSelected", false, 100, -350).gameObject;
-        game.evocationTower.resetButton = Button("Tower Reset", left.evocationTower, left.evocationTower, "ClickReset", false, -100, -350).gameObject;
+        BuildEvocationTower(game, left.evocationTower);
         left.evocationName = Picture("Evocation Name", page, false).gameObject;
-        game.evocationName = left.evocationName.AddComponent<EvocationNameManager>();
+        BuildEvocationName(game, left.evocationName);
         left.evocationSeal = Picture("Evocation Seal", page, false).gameObject;
-        game.evocationSeal = left.evocationSeal.AddComponent<EvocationSealManager>();
+        BuildEvocationSeal(game, left.evocationSeal);
+    }
+
+    /// <summary>
+    /// Seven planets in one group that sends "SelectPlanet"; planet 5 opens paragraph 161.
+    /// </summary>
+    static void BuildEvocationPlanet(GameScene game, GameObject root)
+    {
+        EvocationPlanetManager manager = game.evocationPlanet = root.AddComponent<EvocationPlanetManager>();
+        ButtonsGroup group = root.AddComponent<ButtonsGroup>();
+        group.selectionTarget = root;
+        group.methodName = "SelectPlanet";
+        manager.toolTip = Tooltip("Planet Tooltip", root);
+        manager.title = Text("Planet Title", root, true, 0, 400);
+        manager.okButton = Button("Planet OK", root, root, "OkSelected", false, 0, -350).gameObject;
+        manager.planets = Many(7, i =>
+        {
+            PageButton planet = Picture("Planet " + i, root, true, -300 + 100 * i, 0).gameObject.AddComponent<PageButton>();
+            planet.icon = new Sprite();
+            planet.selectedIcon = new Sprite();
+            planet.buttonsGroup = group;
+            return planet.gameObject;
+        });
+        manager.paragraphToUnlock = 161;
+    }
+
+    /// <summary>
+    /// Eight towers, 1 and 5 without spirits; each other tower holds one slot per rank (crown
+    /// sprite, planet child), and its outline as the last child, which is not a slot.
+    /// </summary>
+    static void BuildEvocationTower(GameScene game, GameObject root)
+    {
+        EvocationTowerManager manager = game.evocationTower = root.AddComponent<EvocationTowerManager>();
+        manager.toolTip = Tooltip("Tower Tooltip", root);
+        manager.title = Text("Tower Title", root, true, 0, 400);
+        manager.okButton = Button("Tower OK", root, root, "OkSelected", false, 100, -350).gameObject;
+        manager.resetButton = Button("Tower Reset", root, root, "ClickReset", false, -100, -350).gameObject;
+        manager.planets = Many(6, i => new Sprite { name = "Planet " + i });
+        manager.selectedPlanets = Many(6, i => new Sprite { name = "Selected Planet " + i });
+        manager.crowns = Many(4, i => new Sprite { name = "Crown " + i });
+        manager.offsets = new float[] { 10, 8, 6, 6 };
+        manager.towers = Many(8, i =>
+        {
+            GameObject tower = Picture("Tower " + i, root, true, -350 + 100 * i, 100).gameObject;
+            if (i != 1 && i != 5)
+            {
+                for (int rank = 0; rank < 4; rank++)
+                {
+                    Image slot = Picture("Rank " + rank, tower, false);
+                    slot.sprite = manager.crowns[rank];
+                    Picture("Planet", slot.gameObject, false);
+                }
+            }
+            return tower;
+        });
+        manager.outlines = Many(8, i => Picture("Tower Outline " + i, manager.towers[i], false).gameObject);
+        manager.kings = new[] { 0, -1, 1, 2, 3, -1, 4, 5 };
+        manager.marquis = new[] { 5, -1, 4, 3, 2, -1, 1, 0 };
+        manager.princes = new[] { 1, -1, 0, 3, 2, -1, 5, 4 };
+        manager.dukes = new[] { 2, -1, 3, 0, 1, -1, 4, 5 };
+        manager.spiritToPlace = Picture("Spirit To Place", root, false, 0, -200).gameObject;
+        Icon token = Button("Token", manager.spiritToPlace, null, "", false);
+        token.gameObject.AddComponent<DraggableSpirit>();
+        manager.maraxParagraphToUnlock = 163;
+        manager.buerParagraphToUnlock = 165;
+    }
+
+    /// <summary>
+    /// A Latin keyboard of 26 keys (A..Z) sending "KeyPressed", with Cancel and OK.
+    /// </summary>
+    static void BuildEvocationName(GameScene game, GameObject root)
+    {
+        EvocationNameManager manager = game.evocationName = root.AddComponent<EvocationNameManager>();
+        manager.spiritName = Text("Spirit Name", root, false, 0, 300);
+        manager.outline = Picture("Key Outline", root, false).gameObject;
+        manager.okButton = Button("Name OK", root, root, "OkSelected", false, 100, -350).gameObject;
+        manager.cancelButton = Button("Name Cancel", root, root, "CancelSelected", false, -100, -350).gameObject;
+        manager.latin = Node("Latin", root);
+        for (int i = 0; i < 26; i++)
+        {
+            Icon key = Button("Key " + (char)('A' + i), manager.latin, root, "KeyPressed", true, -300 + 60 * (i % 10), 100 - 60 * (i / 10));
+            Text("Glyph", key.gameObject).text = ((char)('A' + i)).ToString();
+            manager.uiItems.Add(key.gameObject);
+        }
+        manager.simplifiedChinese = Node("Simplified Chinese", root, false);
+        manager.traditionalChinese = Node("Traditional Chinese", root, false);
+        manager.cyrillic = Node("Cyrillic", root, false);
+        manager.paragraphToUnlock = 167;
+    }
+
+    /// <summary>
+    /// A 3x3 grid of nodes (child 0 the pressed sign, child 1 the border) sending "NodeClicked", the
+    /// 20 segments between them, and the Latin pattern 0, 1, 2, 5, 4.
+    /// </summary>
+    static void BuildEvocationSeal(GameScene game, GameObject root)
+    {
+        EvocationSealManager manager = game.evocationSeal = root.AddComponent<EvocationSealManager>();
+        manager.title = Text("Seal Title", root, true, 0, 400);
+        manager.okButton = Button("Seal OK", root, root, "OkSelected", false, 100, -350).gameObject;
+        manager.resetButton = Button("Seal Reset", root, root, "ResetSelected", false, -100, -350).gameObject;
+        manager.nodes = Many(9, i =>
+        {
+            GameObject node = Button("Node " + i, root, root, "NodeClicked", true, -150 + 150 * (i % 3), 150 - 150 * (i / 3)).gameObject;
+            Picture("Pressed", node, false);
+            Picture("Border", node, false);
+            manager.uiItems.Add(node);
+            return node;
+        });
+        manager.segments = Many(20, i => Picture("Segment " + i, root, false).gameObject);
+        manager.iposSealNodesLatin.AddRange(new[] { 0, 1, 2, 5, 4 });
+        manager.iposSealNodesChinese.AddRange(new[] { 0, 3, 6, 7, 4 });
+        manager.paragraphToUnlock = 169;
     }
 
     /// <summary>
