@@ -232,7 +232,7 @@ namespace UnityEngine
 
         static void Collect<T>(GameObject gameObject, List<T> found, bool includeInactive, bool root)
         {
-            if (!root && !includeInactive && !gameObject.activeSelf)
+            if (!root && !includeInactive && !gameObject.activeInHierarchy)
             {
                 return;
             }

@@ -61,18 +61,19 @@ public class ActionTests : GameTest
 
         Go("The cartographer", "The apparition");
         PressActionButton();
-        Assert.Equal(new[] { 1 }, game.playerState.spirits.Select(s => s.index));
+        Assert.Equal(new[] { 0, 5 }, game.playerState.spirits.Select(s => s.index));
         Assert.Equal(new[] { 2 }, game.playerState.powers.Select(p => p.index));
         ShowsTab(4);
-        Assert.True(game.spiritTextsManager.texts[1].gameObject.activeSelf);
-        Assert.Equal("Spirit1", game.spiritTextsManager.texts[1].text);
+        Assert.True(game.spiritTextsManager.texts[0].gameObject.activeSelf);
+        Assert.Equal("Spirit0", game.spiritTextsManager.texts[0].text);
+        Assert.Equal("???", game.spiritTextsManager.texts[5].text);
         Assert.True(game.spiritTextsManager.icons[2].gameObject.activeSelf);
         Assert.False(game.spiritTextsManager.icons[0].gameObject.activeSelf);
 
         WAD wad = game.scene.wadManager.wad;
         Assert.Equal(new[] { 6, 5 }, wad.items);
         Assert.Equal(17, wad.notes.Count);
-        Assert.Equal(new[] { 1 }, wad.spirits);
+        Assert.Equal(new[] { 0, 5 }, wad.spirits);
         Assert.Equal(new[] { 2 }, wad.powers);
 
         ContinueGame(false);

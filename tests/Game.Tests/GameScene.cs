@@ -466,20 +466,31 @@ public class GameScene
         }
     }
 
+    /// <summary>
+    /// A text that forwards to the notes' and spirits' managers as "SelectNoteText",
+    /// "UnselectNoteText" and "ClickNoteText".
+    /// </summary>
+    static TextMeshProUGUI NoteItem(string name, GameObject root, float y)
+    {
+        TextItem item = Item(name, root, root, "", false, 0, y);
+        item.selectMethodName = "SelectNoteText";
+        item.unselectMethodName = "UnselectNoteText";
+        item.clickMethodName = "ClickNoteText";
+        return item.GetComponent<TextMeshProUGUI>();
+    }
+
     static void BuildNotes(GameScene game, GameObject page)
     {
         NoteTextsManager notes = game.noteTextsManager = Add<NoteTextsManager>("Notes", page);
         GameObject root = notes.gameObject;
-        GameObject target = root;
-        notes.texts = Many(17, i => Item("Note " + i, root, target, "NoteText", false, 0, 350 - 45 * i).GetComponent<TextMeshProUGUI>());
-        notes.labirinthTexts = Many(4, i => Item("Labyrinth Note " + i, root, target, "NoteText", false, 0, 350 - 45 * i).GetComponent<TextMeshProUGUI>());
+        notes.texts = Many(17, i => NoteItem("Note " + i, root, 350 - 45 * i));
+        notes.labirinthTexts = Many(4, i => NoteItem("Labyrinth Note " + i, root, 350 - 45 * i));
         notes.dividers = Many(17, i => Picture("Note Divider " + i, root, false).gameObject);
         notes.labirinthDividers = Many(4, i => Picture("Labyrinth Divider " + i, root, false).gameObject);
-        notes.scrollView = Node("Note Scroll View", root, false);
-        notes.description = Text("Note Description", notes.scrollView);
-        notes.scrollBar = Add<Slider>("Note Scroll Bar", notes.scrollView).gameObject;
-        notes.scrollBar.AddComponent<Image>();
-        notes.handle = Picture("Note Handle", Node("Handle Area", notes.scrollBar)).gameObject;
+        notes.scrollView = Add<Slider>("Note Scroll View", root, false).gameObject;
+        notes.description = Text("Note Description", notes.scrollView, false);
+        notes.scrollBar = Picture("Note Scroll Bar", notes.scrollView, false).gameObject;
+        notes.handle = Picture("Note Handle", Node("Handle Area", notes.scrollView), false).gameObject;
         notes.specialText = Text("Note Special Text", root, false);
         notes.inscriptionText = Text("Note Inscription", root, false);
         notes.returnButton = Button("Note Return", root, root, "ClickReturn", false, 350, -400).gameObject;
@@ -487,7 +498,7 @@ public class GameScene
         notes.table = Picture("Note Table", root, false).gameObject;
         for (int i = 0; i < 4; i++)
         {
-            Text("Footnote " + i, notes.table, false);
+            Text("Footnote", Node("Footnote Line", Node("Footnotes " + i, notes.table)), false);
         }
         notes.map = Picture("Note Map", root, false).gameObject;
     }
@@ -496,7 +507,7 @@ public class GameScene
     {
         SpiritTextsManager spirits = game.spiritTextsManager = Add<SpiritTextsManager>("Spirits", page);
         GameObject root = spirits.gameObject;
-        spirits.texts = Many(6, i => Item("Spirit " + i, root, root, "NoteText", false, 0, 350 - 60 * i).GetComponent<TextMeshProUGUI>());
+        spirits.texts = Many(6, i => NoteItem("Spirit " + i, root, 350 - 60 * i));
         spirits.dividers = Many(6, i => Picture("Spirit Divider " + i, root, false).gameObject);
         spirits.returnButton = Button("Spirit Return", root, root, "ClickReturn", false, 350, -400).gameObject;
         spirits.title = Text("Sheet Title", root, false, 0, 350);
