@@ -941,7 +941,7 @@ public class OptionsPage : MonoBehaviour
         {
             if (illustrations[illustrationIndex] == illustration && GlobalDataManager.AddIllustrationSeen(illustrationIndex) == 14)
             {
-                GlobalDataManager.AddAchievement("KUDOS_TO_ARTIST");
+                GlobalDataManager.AddAchievement("KUDOS_TO_ALEX_SAMPLE");
             }
         }
 

@@ -222,7 +222,7 @@ public class Scene
         options.gameScreenOnlyGameObjects.Add(options.returnButton);
         options.gameScreenOnlyGameObjects.Add(options.mainMenuText.gameObject);
 
-        options.audioMenu = Node("Audio Menu", page, false, 1440, 540);
+        options.audioMenu = Picture("Audio Menu", page, false, 1440, 540).gameObject;
         Text("Title", options.audioMenu, true, 0, 250);
         Text("Music", options.audioMenu, true, -200, 100);
         Add<Slider>("Music Slider", options.audioMenu, true, 100, 100).gameObject.AddComponent<Image>();
@@ -231,12 +231,12 @@ public class Scene
         Slider music = options.audioMenu.GetComponentsInChildren<Slider>(true)[0];
         music.onValueChanged.AddListener(v => page.SendMessage("MusicVolumeChanged"));
 
-        options.videoMenu = Node("Video Menu", page, false, 1440, 540);
-        options.gameMenu = Node("Game Menu", page, false, 1440, 540);
+        options.videoMenu = Picture("Video Menu", page, false, 1440, 540).gameObject;
+        options.gameMenu = Picture("Game Menu", page, false, 1440, 540).gameObject;
         SwitchMenu(options.videoMenu, page, "SetFullscreen", "SetWindowed");
         SwitchMenu(options.gameMenu, page, null, null);
 
-        options.inputMenu = Node("Input Menu", page, false, 1440, 540);
+        options.inputMenu = Picture("Input Menu", page, false, 1440, 540).gameObject;
         Text("Title", options.inputMenu, true, 0, 250);
         Item("Mouse", options.inputMenu, page, "InputMenuItem", true, 0, 100);
         Item("Gamepad", options.inputMenu, page, "InputMenuItem", true, 0, 0);
@@ -246,15 +246,29 @@ public class Scene
         Picture("Mouse Icon", options.inputMenu, true, -150, 100);
         Picture("Gamepad Icon", options.inputMenu, true, -150, 0);
 
-        options.languageMenu = Node("Language Menu", page, false, 1440, 540);
+        options.languageMenu = Picture("Language Menu", page, false, 1440, 540).gameObject;
         Text("Title", options.languageMenu, true, 0, 250);
         Text("Current Language", options.languageMenu, true, 0, 100);
         Button("Next Language", options.languageMenu, page, "SelectNextLanguage", true, 200, 100);
         Button("Previous Language", options.languageMenu, page, "SelectPreviousLanguage", true, -200, 100);
 
-        options.galleryMenu = Node("Gallery Menu", page, false, 1440, 540);
+        options.galleryMenu = Picture("Gallery Menu", page, false, 1440, 540).gameObject;
+        options.galleryMenu.GetComponent<Image>().sprite = new Sprite { name = "Gallery Frame" };
         Text("Title", options.galleryMenu, true, 0, 250);
-        options.illustrationFrameMenu = Node("Illustration Frame", page, false, 1440, 540);
+        for (int i = 0; i < 15; i++)
+        {
+            GameObject frame = Node("Illustration " + i, options.galleryMenu, true, -300 + 150 * (i % 5), 100 - 150 * (i / 5));
+            Picture("Thumbnail", frame).gameObject.AddComponent<Illustration>();
+        }
+        options.illustrationFrameMenu = Picture("Illustration Frame", page, false, 1440, 540).gameObject;
+        GameObject view = Picture("Illustration View", options.illustrationFrameMenu).gameObject;
+        view.AddComponent<Mask>();
+        ZoomableIllustration zoomable = Picture("Large Illustration", view).gameObject.AddComponent<ZoomableIllustration>();
+        zoomable.minZoom = 0.5f;
+        zoomable.maxZoom = 2;
+        Picture("Gamepad Icon", options.illustrationFrameMenu, true, 300, -400);
+        Picture("Mouse Icon", options.illustrationFrameMenu, true, 300, -400);
+        Text("Zoom Hint", options.illustrationFrameMenu, true, 0, -400);
     }
 
     static void SwitchMenu(GameObject menu, GameObject page, string onMessage, string offMessage)

@@ -96,7 +96,7 @@ public class GameScene
     static void BuildLeftPage(GameScene game, GameObject screen)
     {
         GameObject screenObject = game.gameScreen.gameObject;
-        GameScreenPageLeft left = game.pageLeft = Add<GameScreenPageLeft>("Game Left Page", screen, false, 480, 540);
+        GameScreenPageLeft left = game.pageLeft = Add<GameScreenPageLeft>("Game Left Page", screen, true, 480, 540);
         GameObject page = left.gameObject;
         left.dropCap = Picture("Drop Cap", page, false, -300, 300).gameObject;
         left.dropCapTextTop = Text("Drop Cap Text Top", page, false, 50, 300).gameObject;
