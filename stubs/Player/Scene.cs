@@ -48,9 +48,14 @@ public class Scene
         return text;
     }
 
+    /// <summary>
+    /// An image showing a blank placeholder sprite, as the scene's art would.
+    /// </summary>
     public static Image Picture(string name, GameObject parent, bool active = true, float x = 0, float y = 0)
     {
-        return Add<Image>(name, parent, active, x, y);
+        Image image = Add<Image>(name, parent, active, x, y);
+        image.sprite = new Sprite { name = name };
+        return image;
     }
 
     /// <summary>
@@ -253,7 +258,6 @@ public class Scene
         Button("Previous Language", options.languageMenu, page, "SelectPreviousLanguage", true, -200, 100);
 
         options.galleryMenu = Picture("Gallery Menu", page, false, 1440, 540).gameObject;
-        options.galleryMenu.GetComponent<Image>().sprite = new Sprite { name = "Gallery Frame" };
         Text("Title", options.galleryMenu, true, 0, 250);
         for (int i = 0; i < 15; i++)
         {

@@ -379,7 +379,6 @@ public class GameScene
         GameObject view = Add<ScrollRect>("Map View", map.gameObject).gameObject;
         GameObject content = Node("Map Content", view);
         map.background = Picture("Map Background", content).gameObject;
-        map.background.GetComponent<Image>().sprite = new Sprite();
         map.background.GetComponent<RectTransform>().sizeDelta = new Vector2(1600, 1600);
         map.background.transform.localScale = new Vector3(0.5f, 0.5f, 1);
         map.background.AddComponent<Zoomable>();
