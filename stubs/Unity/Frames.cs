@@ -161,6 +161,8 @@ namespace UnityEngine
             Time.deltaTime = step;
             Screen.Reset();
             Input.Reset();
+            Cursor.visible = true;
+            Cursor.lockState = CursorLockMode.None;
             UnityEngine.InputSystem.InputSystem.Reset();
         }
 

@@ -26,6 +26,7 @@ public abstract class SceneTest : IDisposable
         Scene scene = Scene.Build();
         scene.Start();
         Xunit.Assert.True(Frames.RunUntil(() => !scene.screenManager.fadingScreen.activeSelf && !scene.inputManager.IsInputDisabled()));
+        Frames.Run(0.1f);
         return scene;
     }
 
