@@ -64,6 +64,21 @@ public class EndingTests : GameTest
     }
 
     [Fact]
+    public void TheFourthEndingGrantsAllEndingsAndTheFallenEndingScoresDark()
+    {
+        ReachTheChest();
+        GlobalDataManager.AddEnding(0);
+        GlobalDataManager.AddEnding(1);
+        GlobalDataManager.AddEnding(2);
+
+        PlayTheEnding("The fallen ending");
+
+        Assert.True(GlobalDataManager.HasAchievement("ALL_ENDINGS"));
+        Assert.Equal("On", Title().scoreValues[3].text);
+        Assert.Same(Title().spheresSprites[7], Title().spheres.sprite);
+    }
+
+    [Fact]
     public void AHelpHintCountsItsIntuitionAndRevelationOnce()
     {
         ReachTheCartographer();
