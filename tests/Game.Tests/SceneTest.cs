@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 
@@ -13,6 +14,7 @@ public abstract class SceneTest : IDisposable
 
     protected SceneTest()
     {
+        CultureInfo.CurrentUICulture = CultureInfo.GetCultureInfo("en-US");
         Frames.Reset();
         Directory.CreateDirectory(dataPath);
         Application.persistentDataPath = dataPath;
