@@ -95,15 +95,12 @@ namespace UnityEngine.InputSystem
     {
         public static Mouse current { get; } = new Mouse();
 
-        public Vector2 position { get; private set; }
-
         Mouse() : base("Mouse")
         {
         }
 
         public void WarpCursorPosition(Vector2 position)
         {
-            this.position = position;
             Input.mousePosition = position;
         }
     }
@@ -224,7 +221,6 @@ namespace UnityEngine.InputSystem
     {
         public struct CallbackContext
         {
-            public InputAction action { get; internal set; }
         }
 
         readonly List<string> bindings = new List<string>();
@@ -271,7 +267,7 @@ namespace UnityEngine.InputSystem
         {
             float magnitude = bindings.Select(InputSystem.Resolve).Where(c => c != null).Select(c => c.magnitude).DefaultIfEmpty(0).Max();
             bool now = magnitude >= (type == InputActionType.Button ? 0.5f : 0.001f);
-            CallbackContext context = new CallbackContext { action = this };
+            CallbackContext context = new CallbackContext();
             if (now && !actuated)
             {
                 actuated = true;
@@ -294,11 +290,8 @@ namespace UnityEngine.InputSystem
     {
         readonly List<InputAction> actions = new List<InputAction>();
 
-        public string name { get; }
-
         public InputActionMap(string name = null)
         {
-            this.name = name;
         }
 
         public InputAction AddAction(string name, InputActionType type = InputActionType.Value, string binding = null)
@@ -329,11 +322,6 @@ namespace UnityEngine.InputSystem.Controls
 {
     public class ButtonControl : InputControl<float>
     {
-        public bool isPressed
-        {
-            get { return value >= 0.5f; }
-        }
-
         internal override float magnitude
         {
             get { return value; }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -357,8 +358,6 @@ public class GameScene
         }
         right.unknownLocation = new Sprite { name = "Unknown Location" };
         right.unknownLocationSelected = new Sprite { name = "Unknown Location Selected" };
-        right.spiritLocation = new Sprite();
-        right.spiritLocationSelected = new Sprite();
 
         game.maps = game.gameScreen.maps = Many(5, i => MapPage(i, page));
         BuildItems(game, screen);
@@ -455,11 +454,7 @@ public class GameScene
         ingredients.toolTip = Tooltip("Ingredient Tooltip", root);
         ingredients.mouseIcons = Prompts("Ingredient Mouse Prompts", root);
         ingredients.gamepadIcons = Prompts("Ingredient Gamepad Prompts", root);
-        foreach (Icon icon in ingredients.ingredientIcons)
-        {
-            icon.GetComponent<DraggableIngredient>().outline = ingredients.outline;
-        }
-        foreach (Icon icon in ingredients.occultPowerIcons)
+        foreach (Icon icon in ingredients.ingredientIcons.Concat(ingredients.occultPowerIcons))
         {
             icon.GetComponent<DraggableIngredient>().outline = ingredients.outline;
         }
