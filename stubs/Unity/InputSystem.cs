@@ -71,6 +71,14 @@ namespace UnityEngine.InputSystem
             root.path = "<" + layout + ">";
         }
 
+        /// <summary>
+        /// The control at the path under the device ("buttonSouth", "leftStick/up"), or null.
+        /// </summary>
+        public InputControl TryGetChildControl(string path)
+        {
+            return Controls(root).FirstOrDefault(c => c.path == root.path + "/" + path);
+        }
+
         internal IEnumerable<InputControl> Controls(InputControl control)
         {
             yield return control;

@@ -1,3 +1,5 @@
+// Stand-in for the part of the engine's scene that is not written: the game screen, its pages, the
+// right page's managers, the puzzles and the help, added to the start-up's Scene.
 using System.Collections.Generic;
 using System.Linq;
 using TMPro;
