@@ -19,7 +19,7 @@ using UnityEngine.UI;
 public static class Program
 {
     static GameScene game;
-    static Dictionary<TextMeshProUGUI, string> shown = new Dictionary<TextMeshProUGUI, string>();
+    static Dictionary<Component, string> shown = new Dictionary<Component, string>();
     static GameObject hovered;
     static bool quit;
 
@@ -165,15 +165,19 @@ public static class Program
 
     /// <summary>
     /// A press, the start of a drag, the drag to the point, the release and the end of the drag, as
-    /// the EventSystem delivers them to a clock's hand or to the Draggable icons' event triggers.
+    /// the EventSystem delivers them to a slider, a clock's hand or to the Draggable icons' event
+    /// triggers.
     /// </summary>
     static void Drag(GameObject target, Vector2 point)
     {
         MoveTo(target);
         PointerEventData drag = new PointerEventData(EventSystem.current) { position = point };
-        if (target.GetComponent<IBeginDragHandler>() is IBeginDragHandler begin)
+        IPointerDownHandler down = target.GetComponent<IPointerDownHandler>();
+        IBeginDragHandler begin = target.GetComponent<IBeginDragHandler>();
+        if (down != null || begin != null)
         {
-            begin.OnBeginDrag(drag);
+            down?.OnPointerDown(new PointerEventData(EventSystem.current) { position = Input.mousePosition });
+            begin?.OnBeginDrag(drag);
             Input.mousePosition = point;
             target.GetComponent<IDragHandler>().OnDrag(drag);
             target.GetComponent<IEndDragHandler>()?.OnEndDrag(drag);
@@ -352,17 +356,23 @@ public static class Program
         PrintTexts();
     }
 
+    /// <summary>
+    /// Prints each text and each slider's value that appears or changes.
+    /// </summary>
     static void PrintTexts()
     {
-        Dictionary<TextMeshProUGUI, string> now = new Dictionary<TextMeshProUGUI, string>();
-        foreach (TextMeshProUGUI text in game.scene.root.GetComponentsInChildren<TextMeshProUGUI>())
+        Dictionary<Component, string> now = new Dictionary<Component, string>();
+        foreach (Graphic graphic in game.scene.root.GetComponentsInChildren<Graphic>())
         {
-            if (text.color.a > 0 && !string.IsNullOrEmpty(text.text))
+            Slider slider = graphic.GetComponent<Slider>();
+            string text = slider != null ? graphic.name + ": " + slider.value.ToString("0.00", CultureInfo.InvariantCulture)
+                : (graphic as TextMeshProUGUI)?.text;
+            if (graphic.color.a > 0 && !string.IsNullOrEmpty(text))
             {
-                now[text] = text.text;
-                if (!shown.TryGetValue(text, out string before) || before != text.text)
+                now[graphic] = text;
+                if (!shown.TryGetValue(graphic, out string before) || before != text)
                 {
-                    Console.WriteLine(text.text);
+                    Console.WriteLine(text);
                 }
             }
         }

@@ -230,10 +230,9 @@ public class Scene
         options.audioMenu = Picture("Audio Menu", page, false, 1440, 540).gameObject;
         Text("Title", options.audioMenu, true, 0, 250);
         Text("Music", options.audioMenu, true, -200, 100);
-        Add<Slider>("Music Slider", options.audioMenu, true, 100, 100).gameObject.AddComponent<Image>();
+        Slider music = VolumeSlider("Music Slider", options.audioMenu, 100);
         Text("Sounds", options.audioMenu, true, -200, 0);
-        Add<Slider>("Sfx Slider", options.audioMenu, true, 100, 0).gameObject.AddComponent<Image>();
-        Slider music = options.audioMenu.GetComponentsInChildren<Slider>(true)[0];
+        VolumeSlider("Sfx Slider", options.audioMenu, 0);
         music.onValueChanged.AddListener(v => page.SendMessage("MusicVolumeChanged"));
 
         options.videoMenu = Picture("Video Menu", page, false, 1440, 540).gameObject;
@@ -273,6 +272,17 @@ public class Scene
         Picture("Gamepad Icon", options.illustrationFrameMenu, true, 300, -400);
         Picture("Mouse Icon", options.illustrationFrameMenu, true, 300, -400);
         Text("Zoom Hint", options.illustrationFrameMenu, true, 0, -400);
+    }
+
+    /// <summary>
+    /// A slider 400 wide, its value 0 at the left edge and 1 at the right.
+    /// </summary>
+    static Slider VolumeSlider(string name, GameObject menu, float y)
+    {
+        Slider slider = Add<Slider>(name, menu, true, 100, y);
+        slider.gameObject.AddComponent<Image>();
+        ((RectTransform)slider.transform).sizeDelta = new Vector2(400, 40);
+        return slider;
     }
 
     static void SwitchMenu(GameObject menu, GameObject page, string onMessage, string offMessage)

@@ -47,7 +47,11 @@ namespace UnityEngine.UI
     {
     }
 
-    public class Slider : Selectable
+    /// <summary>
+    /// Pressed or dragged, the value follows the pointer along the slider's width: minValue at its
+    /// left edge, maxValue at its right.
+    /// </summary>
+    public class Slider : Selectable, IPointerDownHandler, IDragHandler
     {
         float current;
 
@@ -67,6 +71,18 @@ namespace UnityEngine.UI
                     onValueChanged.Invoke(current);
                 }
             }
+        }
+
+        public void OnPointerDown(PointerEventData eventData)
+        {
+            OnDrag(eventData);
+        }
+
+        public void OnDrag(PointerEventData eventData)
+        {
+            RectTransform rect = (RectTransform)transform;
+            float width = rect.sizeDelta.x * RectTransformUtility.WorldScale(rect).x;
+            value = Mathf.Lerp(minValue, maxValue, (eventData.position.x - rect.position.x + width / 2) / width);
         }
     }
 

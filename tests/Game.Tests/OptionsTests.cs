@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.XInput;
 using UnityEngine.UI;
@@ -47,8 +48,8 @@ public class OptionsTests : GameTest
         Slider[] sliders = options.audioMenu.GetComponentsInChildren<Slider>();
         Assert.Equal("Music", options.audioMenu.GetComponentsInChildren<TextMeshProUGUI>()[1].text);
 
-        sliders[0].value = 0.8f;
-        sliders[1].value = 0.25f;
+        sliders[0].OnPointerDown(new PointerEventData(EventSystem.current) { position = new Vector2(1660, 640) });
+        sliders[1].OnDrag(new PointerEventData(EventSystem.current) { position = new Vector2(1440, 540) });
         game.scene.titleScreen.pageLeft.menuItems[0].GetComponent<TextItem>().Select();
 
         Assert.Equal(0.8f, game.scene.musicPlayer.source1.volume);
