@@ -133,7 +133,7 @@ public class GameScene
         Text("Map Caption", left.map);
 
         left.pageButton = Node("Page Button", page, true, 0, -300);
-        Button("Icon", left.pageButton, screenObject, "PageButtonPressed", false);
+        left.uiItems.Add(Button("Icon", left.pageButton, screenObject, "PageButtonPressed", false).gameObject);
         Picture("DisabledIcon", left.pageButton, false);
         Picture("Slot", left.pageButton, false);
         for (int i = 0; i < 8; i++)
@@ -186,6 +186,8 @@ public class GameScene
             planet.buttonsGroup = group;
             return planet.gameObject;
         });
+        manager.uiItems.AddRange(manager.planets);
+        manager.uiItems.Add(manager.okButton);
         manager.paragraphToUnlock = 161;
     }
 
@@ -214,6 +216,7 @@ public class GameScene
                     Image slot = Picture("Rank " + rank, tower, false);
                     slot.sprite = manager.crowns[rank];
                     Picture("Planet", slot.gameObject, false);
+                    manager.uiItems.Add(slot.gameObject);
                 }
             }
             return tower;
@@ -226,6 +229,9 @@ public class GameScene
         manager.spiritToPlace = Picture("Spirit To Place", root, false, 0, -200).gameObject;
         Icon token = Button("Token", manager.spiritToPlace, null, "", false);
         token.gameObject.AddComponent<DraggableSpirit>();
+        manager.uiItems.Add(token.gameObject);
+        manager.uiItems.Add(manager.okButton);
+        manager.uiItems.Add(manager.resetButton);
         manager.maraxParagraphToUnlock = 163;
         manager.buerParagraphToUnlock = 165;
     }
@@ -247,6 +253,8 @@ public class GameScene
             Text("Glyph", key.gameObject).text = ((char)('A' + i)).ToString();
             manager.uiItems.Add(key.gameObject);
         }
+        manager.uiItems.Add(manager.okButton);
+        manager.uiItems.Add(manager.cancelButton);
         manager.simplifiedChinese = Node("Simplified Chinese", root, false);
         manager.traditionalChinese = Node("Traditional Chinese", root, false);
         manager.cyrillic = Node("Cyrillic", root, false);
@@ -271,6 +279,8 @@ public class GameScene
             manager.uiItems.Add(node);
             return node;
         });
+        manager.uiItems.Add(manager.okButton);
+        manager.uiItems.Add(manager.resetButton);
         manager.segments = Many(20, i => Picture("Segment " + i, root, false).gameObject);
         manager.iposSealNodesLatin.AddRange(new[] { 0, 1, 2, 5, 4 });
         manager.iposSealNodesChinese.AddRange(new[] { 0, 3, 6, 7, 4 });
@@ -290,7 +300,8 @@ public class GameScene
         manager.resetButton = Button("Blend Reset", blends, blends, "ResetIngredients", false, -100, -250).gameObject;
         manager.filler = Picture("Blend Filler", blends, false, 0, 200).gameObject;
         manager.title = Text("Blend Title", blends, false, 0, 400).gameObject;
-        manager.uiItems.AddRange(manager.slots);
+        manager.uiItems.Add(manager.okButton);
+        manager.uiItems.Add(manager.resetButton);
         manager.blends = new[] { new Blend { occultPower = 1, ingredients = new[] { 2, 3 }, paragraphToUnlock = 56 } };
     }
 
@@ -343,6 +354,9 @@ public class GameScene
         right.topButtonSlots.AddRange(Many(2, i => Picture("Top Slot " + i, page, false, 300 + 100 * i, 500).gameObject));
         right.topButtonIcons.Add(Button("Help", page, null, "ShowHelp", false, 300, 500).gameObject);
         right.topButtonIcons.Add(Button("Options", page, screenObject, "ShowOptions", false, 400, 500).gameObject);
+        right.uiItems.Add(right.mapSelectorLeft);
+        right.uiItems.Add(right.mapSelectorRight);
+        right.uiItems.AddRange(right.topButtonIcons);
         ButtonsGroup tabs = page.AddComponent<ButtonsGroup>();
         tabs.selectionTarget = screenObject;
         tabs.methodName = "PageButtonSelected";
@@ -425,7 +439,7 @@ public class GameScene
 
     static void BuildItems(GameScene game, GameObject page)
     {
-        ItemIconsManager items = game.itemIconsManager = Add<ItemIconsManager>("Items", page);
+        ItemIconsManager items = game.itemIconsManager = Add<ItemIconsManager>("Items", page, true, 1440, 540);
         GameObject root = items.gameObject;
         items.outline = Picture("Item Outline", root, false).gameObject;
         items.slots = Many(14, i => Picture("Item Slot " + i, root, false, -300 + 150 * (i % 5), 250 - 150 * (i / 5)).gameObject);
@@ -441,11 +455,12 @@ public class GameScene
         {
             icon.GetComponent<DraggableItem>().outline = items.outline;
         }
+        items.uiItems.AddRange(items.icons.Concat(items.labirinthIcons).Select(i => i.gameObject));
     }
 
     static void BuildIngredients(GameScene game, GameObject page)
     {
-        IngredientIconsManager ingredients = game.ingredientIconsManager = Add<IngredientIconsManager>("Ingredients", page);
+        IngredientIconsManager ingredients = game.ingredientIconsManager = Add<IngredientIconsManager>("Ingredients", page, true, 1440, 540);
         GameObject root = ingredients.gameObject;
         ingredients.outline = Picture("Ingredient Outline", root, false).gameObject;
         ingredients.slots = Many(13, i => Picture("Ingredient Slot " + i, root, false, -300 + 150 * (i % 5), 250 - 150 * (i / 5)).gameObject);
@@ -459,6 +474,7 @@ public class GameScene
         foreach (Icon icon in ingredients.ingredientIcons.Concat(ingredients.occultPowerIcons))
         {
             icon.GetComponent<DraggableIngredient>().outline = ingredients.outline;
+            ingredients.uiItems.Add(icon.gameObject);
         }
     }
 
@@ -477,7 +493,7 @@ public class GameScene
 
     static void BuildNotes(GameScene game, GameObject page)
     {
-        NoteTextsManager notes = game.noteTextsManager = Add<NoteTextsManager>("Notes", page);
+        NoteTextsManager notes = game.noteTextsManager = Add<NoteTextsManager>("Notes", page, true, 1440, 540);
         GameObject root = notes.gameObject;
         notes.texts = Many(17, i => NoteItem("Note " + i, root, 350 - 45 * i));
         notes.labirinthTexts = Many(4, i => NoteItem("Labyrinth Note " + i, root, 350 - 45 * i));
@@ -486,7 +502,10 @@ public class GameScene
         notes.scrollView = Add<Slider>("Note Scroll View", root, false).gameObject;
         notes.description = Text("Note Description", notes.scrollView, false);
         notes.scrollBar = Picture("Note Scroll Bar", notes.scrollView, false).gameObject;
-        notes.handle = Picture("Note Handle", Node("Handle Area", notes.scrollView), false).gameObject;
+        Handle handle = Picture("Note Handle", Node("Handle Area", notes.scrollView), false).gameObject.AddComponent<Handle>();
+        handle.icon = new Sprite();
+        handle.selectedIcon = new Sprite();
+        notes.handle = handle.gameObject;
         notes.specialText = Text("Note Special Text", root, false);
         notes.inscriptionText = Text("Note Inscription", root, false);
         notes.returnButton = Button("Note Return", root, root, "ClickReturn", false, 350, -400).gameObject;
@@ -497,11 +516,14 @@ public class GameScene
             Text("Footnote", Node("Footnote Line", Node("Footnotes " + i, notes.table)), false);
         }
         notes.map = Picture("Note Map", root, false).gameObject;
+        notes.uiItems.AddRange(notes.texts.Concat(notes.labirinthTexts).Select(t => t.gameObject));
+        notes.uiItems.Add(notes.handle);
+        notes.uiItems.Add(notes.returnButton);
     }
 
     static void BuildSpirits(GameScene game, GameObject page)
     {
-        SpiritTextsManager spirits = game.spiritTextsManager = Add<SpiritTextsManager>("Spirits", page);
+        SpiritTextsManager spirits = game.spiritTextsManager = Add<SpiritTextsManager>("Spirits", page, true, 1440, 540);
         GameObject root = spirits.gameObject;
         spirits.texts = Many(6, i => NoteItem("Spirit " + i, root, 350 - 60 * i));
         spirits.dividers = Many(6, i => Picture("Spirit Divider " + i, root, false).gameObject);
@@ -523,6 +545,8 @@ public class GameScene
         {
             icon.GetComponent<DraggablePower>().outline = Picture("Power Outline", icon.gameObject, false).gameObject;
         }
+        spirits.uiItems.AddRange(spirits.texts.Select(t => t.gameObject).Concat(spirits.icons.Select(i => i.gameObject)));
+        spirits.uiItems.Add(spirits.returnButton);
         spirits.toolTip = Tooltip("Power Tooltip", root);
         spirits.mouseIcons = Prompts("Power Mouse Prompts", root);
         spirits.gamepadIcons = Prompts("Power Gamepad Prompts", root);

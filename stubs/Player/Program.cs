@@ -148,6 +148,8 @@ public static class Program
                 return true;
             case "unplug":
             case "press":
+            case "hold":
+            case "release":
             case "stick":
                 return Gamepad(words[0], rest);
             case "wait":
@@ -220,29 +222,37 @@ public static class Program
             InputSystem.RemoveDevice(pad);
             return true;
         }
-        if (action == "press")
+        if (action != "stick")
         {
             if (!(pad.TryGetChildControl(rest) is ButtonControl button))
             {
                 Console.WriteLine("the gamepad has no button " + rest);
                 return false;
             }
-            button.Press();
-            Frames.Step();
-            button.Release();
-            Frames.Step();
+            if (action != "release")
+            {
+                button.Press();
+                Frames.Step();
+            }
+            if (action != "hold")
+            {
+                button.Release();
+                Frames.Step();
+            }
             return true;
         }
-        string[] xy = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        bool right = rest.StartsWith("right ");
+        StickControl stick = right ? pad.rightStick : pad.leftStick;
+        string[] xy = (right ? rest.Substring(6) : rest).Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (xy.Length != 2 || !float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)
             || !float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float y))
         {
-            Console.WriteLine("stick takes X Y");
+            Console.WriteLine("stick takes X Y or right X Y");
             return false;
         }
-        pad.leftStick.Set(new Vector2(x, y));
+        stick.Set(new Vector2(x, y));
         Run(0.3f);
-        pad.leftStick.Set(Vector2.zero);
+        stick.Set(Vector2.zero);
         return true;
     }
 

@@ -272,16 +272,30 @@ public class Scene
         Picture("Gamepad Icon", options.illustrationFrameMenu, true, 300, -400);
         Picture("Mouse Icon", options.illustrationFrameMenu, true, 300, -400);
         Text("Zoom Hint", options.illustrationFrameMenu, true, 0, -400);
+
+        options.uiItems.AddRange(options.audioMenu.GetComponentsInChildren<Handle>(true).Select(h => h.gameObject)
+            .Concat(options.videoMenu.GetComponentsInChildren<SwitchButton>(true).Select(b => b.gameObject))
+            .Concat(options.gameMenu.GetComponentsInChildren<SwitchButton>(true).Select(b => b.gameObject))
+            .Concat(options.inputMenu.GetComponentsInChildren<TextItem>(true).Select(t => t.gameObject))
+            .Concat(options.languageMenu.GetComponentsInChildren<Icon>(true).Select(i => i.gameObject))
+            .Concat(options.galleryMenu.GetComponentsInChildren<Illustration>(true).Select(i => i.gameObject)));
+        options.uiItems.Add(options.returnButton);
+        options.uiItems.Add(options.galleryReturnButton);
     }
 
     /// <summary>
-    /// A slider 400 wide, its value 0 at the left edge and 1 at the right.
+    /// A slider 400 wide, its value 0 at the left edge and 1 at the right, with the Handle that the
+    /// gamepad selects.
     /// </summary>
     static Slider VolumeSlider(string name, GameObject menu, float y)
     {
         Slider slider = Add<Slider>(name, menu, true, 100, y);
         slider.gameObject.AddComponent<Image>();
         ((RectTransform)slider.transform).sizeDelta = new Vector2(400, 40);
+        Handle handle = Picture("Handle", slider.gameObject).gameObject.AddComponent<Handle>();
+        handle.icon = new Sprite();
+        handle.selectedIcon = new Sprite();
+        ((RectTransform)handle.transform).sizeDelta = new Vector2(20, 40);
         return slider;
     }
 

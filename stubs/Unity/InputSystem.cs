@@ -348,12 +348,17 @@ namespace UnityEngine.InputSystem.Controls
         internal void Set(float pressure)
         {
             state = pressure;
+            if (parent is DpadControl dpad)
+            {
+                dpad.state = new Vector2(dpad.right.state - dpad.left.state, dpad.up.state - dpad.down.state);
+            }
             InputSystem.Changed(this);
         }
     }
 
     /// <summary>
-    /// A direction of a stick or pad, pressed while the parent's value points that way.
+    /// A direction of a stick, pressed while the stick's value points that way; a d-pad's
+    /// directions are buttons of their own, and the d-pad's value is made from them.
     /// </summary>
     public class DirectionControl : ButtonControl
     {
@@ -363,6 +368,10 @@ namespace UnityEngine.InputSystem.Controls
         {
             get
             {
+                if (parent is DpadControl)
+                {
+                    return value;
+                }
                 Vector2 v = ((Vector2Control)parent).value;
                 return Math.Max(0, v.x * direction.x + v.y * direction.y);
             }

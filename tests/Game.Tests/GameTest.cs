@@ -64,6 +64,20 @@ public abstract class GameTest : SceneTest
         PressActionButton();
     }
 
+    /// <summary>
+    /// A new game read up to the locked door, with the chest's and the satchel's items.
+    /// </summary>
+    protected void ReachTheLockedDoor()
+    {
+        ReachTheCartographer();
+        Go("The chest");
+        PressActionButton();
+        Go("The satchel");
+        PressActionButton();
+        Go("The chest", "The locked door");
+        Assert.Equal(new[] { 4, 5, 1, 3, 7 }, game.playerState.items.Select(i => i.index));
+    }
+
     protected void Go(params string[] titles)
     {
         foreach (string title in titles)

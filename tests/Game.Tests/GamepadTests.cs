@@ -107,6 +107,27 @@ public class GamepadTests : GameTest
     }
 
     [Fact]
+    public void AnItemHeldWithUsePushedLeftAndReleasedOpensTheLockedDoor()
+    {
+        PlugInAndChooseTheGamepad();
+        ReachTheLockedDoor();
+
+        Push(Vector2.right);
+        Push(new Vector2(0, 1));
+        Push(Vector2.right);
+        Push(Vector2.right);
+        Assert.Same(game.itemIconsManager.gameObject, ControllerManager.currentTarget);
+        pad.buttonWest.Press();
+        Frames.Step();
+        Push(Vector2.left);
+        pad.buttonWest.Release();
+        Settle();
+
+        Assert.Equal(36, game.gameScreen.CurrentParagraphIndex());
+        Assert.DoesNotContain(game.playerState.items, i => i.index == 1);
+    }
+
+    [Fact]
     public void RemovingTheGamepadReturnsToTheMouseAndSavesIt()
     {
         PlugInAndChooseTheGamepad();

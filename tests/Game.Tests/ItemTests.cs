@@ -32,17 +32,6 @@ public class ItemTests : GameTest
         return game.itemIconsManager.icons[slot].GetComponent<DraggableItem>();
     }
 
-    void ReachTheLockedDoor()
-    {
-        ReachTheCartographer();
-        Go("The chest");
-        PressActionButton();
-        Go("The satchel");
-        PressActionButton();
-        Go("The chest", "The locked door");
-        Assert.Equal(new[] { 4, 5, 1, 3, 7 }, game.playerState.items.Select(i => i.index));
-    }
-
     [Fact]
     public void TheRightOneShotItemOpensThePuzzleAndTheOtherIconsKeepTheirItems()
     {
