@@ -365,7 +365,7 @@ public class Clock : MonoBehaviour
             {
                 if ((hands[i] != selectedUiItem) && (hands[i].GetComponentInChildren<Hand>().zodiacIndex == selectedZodiacIndex))
                 {
-                    if (hands.IndexOf(selectedUiItem) < i)
+                    if (hands.IndexOf(selectedUiItem.transform.parent.gameObject) < i)
                     {
                         selectedUiItem.GetComponent<Hand>().Unselect();
                         selectedUiItem = hands[i].transform.GetChild(0).gameObject;

@@ -341,8 +341,16 @@ namespace UnityEngine
 
         public Vector3 position
         {
-            get { return parentTransform == null ? localPosition : parentTransform.position + localPosition; }
-            set { localPosition = parentTransform == null ? value : value - parentTransform.position; }
+            get { return parentTransform == null ? localPosition : parentTransform.position + Turn(localPosition, parentTransform.eulerAngles.z); }
+            set { localPosition = parentTransform == null ? value : Turn(value - parentTransform.position, -parentTransform.eulerAngles.z); }
+        }
+
+        static Vector3 Turn(Vector3 vector, float degrees)
+        {
+            double radians = degrees * Math.PI / 180.0;
+            float cos = (float)Math.Cos(radians);
+            float sin = (float)Math.Sin(radians);
+            return new Vector3(vector.x * cos - vector.y * sin, vector.x * sin + vector.y * cos, vector.z);
         }
 
         public Vector3 eulerAngles

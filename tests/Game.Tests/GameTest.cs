@@ -64,6 +64,13 @@ public abstract class GameTest : SceneTest
         PressActionButton();
     }
 
+    protected void ReachTheGarden()
+    {
+        ReachTheCartographer();
+        Go("The garden");
+        PressActionButton();
+    }
+
     /// <summary>
     /// A new game read up to the locked door, with the chest's and the satchel's items.
     /// </summary>

@@ -1,9 +1,11 @@
+using System;
 using System.IO;
 using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.Controls;
 using UnityEngine.InputSystem.XInput;
+using UnityEngine.UI;
 using Xunit;
 
 public class GamepadTests : GameTest
@@ -125,6 +127,45 @@ public class GamepadTests : GameTest
 
         Assert.Equal(36, game.gameScreen.CurrentParagraphIndex());
         Assert.DoesNotContain(game.playerState.items, i => i.index == 1);
+    }
+
+    /// <summary>
+    /// Holds Use on the selected hand, points the stick at the middle of the given zodiac sign
+    /// until the hand has turned there, and releases Use.
+    /// </summary>
+    void TurnHand(int sign)
+    {
+        double angle = (10 + 30 * sign) * Math.PI / 180;
+        pad.buttonWest.Press();
+        Frames.Step();
+        pad.leftStick.Set(new Vector2((float)-Math.Sin(angle), (float)Math.Cos(angle)));
+        Frames.Run(5);
+        pad.leftStick.Set(Vector2.zero);
+        Frames.Step();
+        pad.buttonWest.Release();
+        Frames.Step();
+    }
+
+    [Fact]
+    public void TheStickMovesBetweenTheClocksHandsAndTurnsThemToOpenIt()
+    {
+        PlugInAndChooseTheGamepad();
+        ReachTheGarden();
+        Go("The clock room");
+        Hand moon = game.clock.moon.GetComponentInChildren<Hand>();
+
+        Push(new Vector2(0, 0.9f));
+        Push(Vector2.left);
+        Push(Vector2.left);
+        TurnHand(10);
+        Push(Vector2.left);
+        TurnHand(4);
+        Push(Vector2.right);
+        TurnHand(4);
+
+        Assert.Same(moon.selected, moon.GetComponent<Image>().sprite);
+        Settle();
+        Assert.Equal(58, game.gameScreen.CurrentParagraphIndex());
     }
 
     [Fact]

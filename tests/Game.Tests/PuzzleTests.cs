@@ -6,13 +6,6 @@ using Xunit;
 
 public class PuzzleTests : GameTest
 {
-    void ReachTheGarden()
-    {
-        ReachTheCartographer();
-        Go("The garden");
-        PressActionButton();
-    }
-
     void DragIngredient(Icon icon, GameObject slot)
     {
         DraggableIngredient ingredient = icon.GetComponent<DraggableIngredient>();
