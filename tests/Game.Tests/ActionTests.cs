@@ -61,7 +61,7 @@ public class ActionTests : GameTest
 
         Go("The cartographer", "The apparition");
         PressActionButton();
-        Assert.Equal(new[] { 0, 5 }, game.playerState.spirits.Select(s => s.index));
+        Assert.Equal(new[] { 0, 5, 2 }, game.playerState.spirits.Select(s => s.index));
         Assert.Equal(new[] { 2 }, game.playerState.powers.Select(p => p.index));
         ShowsTab(4);
         Assert.True(game.spiritTextsManager.texts[0].gameObject.activeSelf);
@@ -73,7 +73,7 @@ public class ActionTests : GameTest
         WAD wad = game.scene.wadManager.wad;
         Assert.Equal(new[] { 6, 5 }, wad.items);
         Assert.Equal(17, wad.notes.Count);
-        Assert.Equal(new[] { 0, 5 }, wad.spirits);
+        Assert.Equal(new[] { 0, 5, 2 }, wad.spirits);
         Assert.Equal(new[] { 2 }, wad.powers);
 
         ContinueGame(false);
