@@ -249,7 +249,8 @@ public class GameScene
         manager.latin = Node("Latin", root);
         for (int i = 0; i < 26; i++)
         {
-            Icon key = Button("Key " + (char)('A' + i), manager.latin, root, "KeyPressed", true, -300 + 60 * (i % 10), 100 - 60 * (i / 10));
+            TextItem key = Forwarding(Picture("Key " + (char)('A' + i), manager.latin, true, -300 + 60 * (i % 10), 100 - 60 * (i / 10)).gameObject, root, "Key");
+            key.clickMethodName = "KeyPressed";
             Text("Glyph", key.gameObject).text = ((char)('A' + i)).ToString();
             manager.uiItems.Add(key.gameObject);
         }
@@ -273,7 +274,7 @@ public class GameScene
         manager.resetButton = Button("Seal Reset", root, root, "ResetSelected", false, -100, -350).gameObject;
         manager.nodes = Many(9, i =>
         {
-            GameObject node = Button("Node " + i, root, root, "NodeClicked", true, -150 + 150 * (i % 3), 150 - 150 * (i / 3)).gameObject;
+            GameObject node = Forwarding(Picture("Node " + i, root, true, -150 + 150 * (i % 3), 150 - 150 * (i / 3)).gameObject, root, "Node").gameObject;
             Picture("Pressed", node, false);
             Picture("Border", node, false);
             manager.uiItems.Add(node);

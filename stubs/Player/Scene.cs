@@ -64,7 +64,16 @@ public class Scene
     /// </summary>
     public static TextItem Item(string name, GameObject parent, GameObject target, string prefix, bool active = true, float x = 0, float y = 0)
     {
-        TextItem item = Text(name, parent, active, x, y).gameObject.AddComponent<TextItem>();
+        return Forwarding(Text(name, parent, active, x, y).gameObject, target, prefix);
+    }
+
+    /// <summary>
+    /// Makes the object, a text or a picture, forward selection and clicks to the target as prefix +
+    /// "Selected", "Unselected" and "Clicked", as the pointer's enter, exit and click reach it.
+    /// </summary>
+    public static TextItem Forwarding(GameObject gameObject, GameObject target, string prefix)
+    {
+        TextItem item = gameObject.AddComponent<TextItem>();
         item.target = target;
         item.selectMethodName = prefix + "Selected";
         item.unselectMethodName = prefix + "Unselected";

@@ -115,11 +115,20 @@ public class EvocationTests : GameTest
         Assert.Equal(165, game.gameScreen.CurrentParagraphIndex());
     }
 
+    /// <summary>
+    /// Clicks a key or a node, which forward the click as a text does.
+    /// </summary>
+    void Press(GameObject keyOrNode)
+    {
+        keyOrNode.GetComponent<TextItem>().Click();
+        Settle();
+    }
+
     void Type(string name)
     {
         foreach (char c in name.ToUpperInvariant())
         {
-            Click(game.evocationName.uiItems[c - 'A']);
+            Press(game.evocationName.uiItems[c - 'A']);
         }
     }
 
@@ -151,10 +160,10 @@ public class EvocationTests : GameTest
         Open("The seal stone");
         EvocationSealManager seal = game.evocationSeal;
 
-        Click(seal.nodes[0]);
-        Click(seal.nodes[8]);
-        Click(seal.nodes[3]);
-        Click(seal.nodes[6]);
+        Press(seal.nodes[0]);
+        Press(seal.nodes[8]);
+        Press(seal.nodes[3]);
+        Press(seal.nodes[6]);
         Assert.False(seal.nodes[8].transform.GetChild(0).gameObject.activeSelf);
         Click(seal.okButton);
         Assert.Equal(1, Errors());
@@ -163,10 +172,28 @@ public class EvocationTests : GameTest
 
         foreach (int node in new[] { 4, 5, 2, 1, 0 })
         {
-            Click(seal.nodes[node]);
+            Press(seal.nodes[node]);
         }
         Click(seal.okButton);
         Assert.Equal(169, game.gameScreen.CurrentParagraphIndex());
         Assert.Equal(1, Errors());
+    }
+
+    [Fact]
+    public void PointingAtANeighbourOfTheLastNodePreviewsItsSegment()
+    {
+        ReachTheExchange();
+        Open("The seal stone");
+        EvocationSealManager seal = game.evocationSeal;
+        GameObject pressed = seal.nodes[1].transform.GetChild(0).gameObject;
+        Press(seal.nodes[0]);
+
+        seal.nodes[1].GetComponent<TextItem>().Select();
+        Assert.True(pressed.activeSelf);
+        Assert.True(seal.segments[0].activeSelf);
+        Assert.Equal(0.5f, seal.segments[0].GetComponent<UnityEngine.UI.Image>().color.a);
+        seal.nodes[1].GetComponent<TextItem>().Unselect();
+        Assert.False(pressed.activeSelf);
+        Assert.False(seal.segments[0].activeSelf);
     }
 }
