@@ -414,9 +414,11 @@ public class BlendsManager : MonoBehaviour
         GameObject nearestUiItem = ControllerManager.GetNearestUiItem(direction, fromUiItem, GetUiItems());
         if (nearestUiItem != null)
         {
-            // Assumes some item already has focus; the caller reaches this from another panel
-            // after its own selection.
-            selectedUiItem.SendMessage("Unselect");
+            // The first time focus comes from another panel, no item of this one has had it yet.
+            if (selectedUiItem != null)
+            {
+                selectedUiItem.SendMessage("Unselect");
+            }
             selectedUiItem = nearestUiItem;
             selectedUiItem.SendMessage("Select");
             StartCoroutine(UpdatePointer(true));

@@ -43,7 +43,12 @@ public class ButtonsGroup : MonoBehaviour
 
     public void Unselect()
     {
+        RadioButton button = selectedButton;
         selectedButton = null;
+        if (button != null)
+        {
+            button.UnsetCurrent();
+        }
     }
 
     /// <summary>

@@ -451,4 +451,9 @@ public class ControllerManager : MonoBehaviour
     {
         playerControls.Gameplay.Disable();
     }
+
+    void OnDestroy()
+    {
+        InputSystem.onDeviceChange -= InputSystem_onDeviceChange;
+    }
 }

@@ -250,6 +250,7 @@ public class EvocationPlanetManager : MonoBehaviour {
 	/// default focus when there is none.
 	/// </summary>
 	public void GamepadGetFocus(Vector2 direction, GameObject fromUiItem) {
+		ControllerManager.currentTarget = gameObject;
 		GameObject newSelectedUiItem = ControllerManager.GetNearestUiItem(direction, fromUiItem, uiItems);
 		if (newSelectedUiItem != null) {
 			selectedUiItem = newSelectedUiItem;

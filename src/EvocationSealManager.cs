@@ -528,19 +528,23 @@ public class EvocationSealManager : MonoBehaviour
         // A seal with the wrong number of nodes is wrong before any node is compared.
         if (sealNodes.Count == iposSealNodes.Count)
         {
+            // The seal matches if every node has the expected index, either in drawing order or in
+            // mirrored order, so a seal drawn from the other end also matches. With a three-node
+            // pattern, position 0 is compared with sealNodes[0] forwards and sealNodes[2] mirrored.
+            bool forwards = true;
+            bool mirrored = true;
             for (int i = 0; i < iposSealNodes.Count; i++)
             {
-                // A position matches if the node there, or the node at the mirrored position, has
-                // the expected index. This lets a seal drawn from the other end also match. With a
-                // three-node pattern, position 0 is compared with both sealNodes[0] and
-                // sealNodes[2].
-                if (GetNodeIndex(sealNodes[i]) != iposSealNodes[i] &&
-                    GetNodeIndex(sealNodes[sealNodes.Count - (i + 1)]) != iposSealNodes[i])
+                if (GetNodeIndex(sealNodes[i]) != iposSealNodes[i])
                 {
-                    seal_correct = false;
-                    break;
+                    forwards = false;
+                }
+                if (GetNodeIndex(sealNodes[sealNodes.Count - (i + 1)]) != iposSealNodes[i])
+                {
+                    mirrored = false;
                 }
             }
+            seal_correct = forwards || mirrored;
         }
         else
         {

@@ -3307,7 +3307,7 @@ public class GameScreen : MonoBehaviour
             PageType previousPage = currentPage;
             currentPage = PageType.INGREDIENTS;
             yield return StartCoroutine(HidePage(previousPage));
-            yield return StartCoroutine(UpdatePage(ActionType.ADD_INGREDIENT, true, previousPage == PageType.OPTIONS, false));
+            yield return StartCoroutine(UpdatePage(type, true, previousPage == PageType.OPTIONS, false));
         }
         else
         {
@@ -3751,6 +3751,7 @@ public class GameScreen : MonoBehaviour
         // Palazzo
         Map labyrinth = maps[4];
         Vector3 distance = labyrinth.background.transform.parent.position - labyrinth.backgrounds[labyrinth.currentLocationIndex].transform.position;
+        distance = new Vector3(1920 * distance.x / Screen.width, 1080 * distance.y / Screen.height);
         RectTransform backgroundRectTransform = labyrinth.background.GetComponent<RectTransform>();
         backgroundRectTransform.localPosition += distance;
         yield return StartCoroutine(HidePage(PageType.ITEMS));
@@ -3892,11 +3893,12 @@ public class GameScreen : MonoBehaviour
                     fadeInfo.fadingObjects.AddRange(ingredientIconsManager.ornaments);
                     fadeInfo.fadingObjects.Add(ingredientIconsManager.divider);
                     ingredientIconsManager.Refresh();
-                    if (currentParagraph.actions[0].type == ActionType.ADD_INGREDIENT)
+                    Action action = GetAction(type);
+                    if (type == ActionType.ADD_INGREDIENT)
                     {
                         // New ingredients are taken to be at the end of the list, as many as the
-                        // first action added.
-                        int numAlreadyOwnIngredients = playerState.ingredients.Count - currentParagraph.actions[0].arguments.Count;
+                        // action added.
+                        int numAlreadyOwnIngredients = playerState.ingredients.Count - action.arguments.Count;
                         for (int i = 0; i < numAlreadyOwnIngredients; ++i)
                         {
                             fadeInfo.fadingObjects.Add(ingredientIconsManager.ingredientIcons[i].gameObject);
@@ -3917,7 +3919,7 @@ public class GameScreen : MonoBehaviour
                     }
                     else
                     {
-                        int numAlreadyOwnIngredients = playerState.occultPowers.Count - currentParagraph.actions[0].arguments.Count;
+                        int numAlreadyOwnIngredients = playerState.occultPowers.Count - action.arguments.Count;
                         for (int i = 0; i < numAlreadyOwnIngredients; ++i)
                         {
                             fadeInfo.fadingObjects.Add(ingredientIconsManager.occultPowerIcons[i].gameObject);
@@ -4069,6 +4071,7 @@ public class GameScreen : MonoBehaviour
                         {
                             Map labyrinth = maps[currentMapIndex];
                             Vector3 distance = labyrinth.background.transform.parent.position - labyrinth.backgrounds[labyrinth.currentLocationIndex].transform.position;
+                            distance = new Vector3(1920 * distance.x / Screen.width, 1080 * distance.y / Screen.height);
                             RectTransform backgroundRectTransform = labyrinth.background.GetComponent<RectTransform>();
                             backgroundRectTransform.localPosition += distance;
                         }

@@ -536,9 +536,9 @@ public class GameScreenPageRight : MonoBehaviour
             {
                 if (selectedUiItem != null && selectedUiItem.GetComponent<MapButton>() != null)
                 {
-                    // This uses the unscaled (30,-30) offset, while UpdatePointer scales it by
-                    // zoom.
-                    if (!FindObjectOfType<GameScreen>().CurrentMap().IsPointInMask(selectedUiItem.transform.position + new Vector3(30.0f, -30.0f, 0.0f)))
+                    // The (30,-30) offset is scaled by zoom, as UpdatePointer places the pointer.
+                    Map map = FindObjectOfType<GameScreen>().CurrentMap();
+                    if (!map.IsPointInMask(selectedUiItem.transform.position + new Vector3(30.0f, -30.0f, 0.0f) * map.GetComponentInChildren<Zoomable>().ZoomRatio()))
                     {
                         selectedUiItem.GetComponent<MapButton>().Unselect();
                         selectedUiItem = FindObjectOfType<GameScreen>().CurrentMap().GetWatchedHighlight();

@@ -312,9 +312,9 @@ public class Map : MonoBehaviour
         List<GameObject> visibleHighlights = new List<GameObject>();
         for (int i = 0; i < mapLocations.Length; i++)
         {
-            // The point 30 right and 30 below the highlight's position must lie inside the map's
-            // rectangle for it to count as on screen.
-            if (highlights[i].GetComponent<MapButton>().disabled == false && mapLocations[i].visible && IsPointInMask(highlights[i].transform.position + new Vector3(30, -30, 0)))
+            // The point 30 right and 30 below the highlight's position, scaled by zoom as the
+            // pointer is, must lie inside the map's rectangle for it to count as on screen.
+            if (highlights[i].GetComponent<MapButton>().disabled == false && mapLocations[i].visible && IsPointInMask(highlights[i].transform.position + new Vector3(30, -30, 0) * background.GetComponent<Zoomable>().ZoomRatio()))
             {
                 visibleHighlights.Add(highlights[i]);
             }

@@ -47,16 +47,12 @@ public class MusicPlayer : MonoBehaviour {
     }
 
     /// <summary>
-    /// This only sets the volume of one source, chosen by whether source1 is playing, so a track
-    /// that is fading out keeps its own ramp.
+    /// Sets both sources, since either may hold the current track; a track that is fading out
+    /// keeps its own ramp, as FadeOut sets its volume again each frame.
     /// </summary>
     public void SetVolume(float volume) {
-        if (source1.isPlaying) {
-            source1.volume = volume;
-        }
-        else {
-            source2.volume = volume;
-        }
+        source1.volume = volume;
+        source2.volume = volume;
     }
 
     IEnumerator FadeOut(AudioSource source) {

@@ -399,10 +399,13 @@ public class NoteTextsManager : MonoBehaviour {
 	}
 
 	public void GamepadGetFocus(Vector2 direction, GameObject fromUiItem) {
+		ControllerManager.currentTarget = gameObject;
 	    GameObject item = ControllerManager.GetNearestUiItem(direction, fromUiItem, uiItems);
 	    if (item != null) {
 	        // When no neighbour is found in that direction, focus falls back to the default item.
-	        selectedUiItem.SendMessage("Unselect");
+	        if (selectedUiItem != null) {
+	            selectedUiItem.SendMessage("Unselect");
+	        }
 	        selectedUiItem = item;
 	        selectedUiItem.SendMessage("Select");
 			StartCoroutine(UpdatePointer(true));

@@ -69,8 +69,8 @@ public class ScreenManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Fades in the first quote line, then the second; then both fade out over 1 second. Child 2
-    /// gets its text and font but is not in any fade list here.
+    /// Fades in the first quote line, then the second and third together; then all three fade out
+    /// over 1 second.
     /// </summary>
     IEnumerator ShowQuote()
     {
@@ -94,6 +94,7 @@ public class ScreenManager : MonoBehaviour {
 
         fadeInfo.fadingObjects.Clear();
         fadeInfo.fadingObjects.Add(quote.transform.GetChild(1).gameObject);
+        fadeInfo.fadingObjects.Add(quote.transform.GetChild(2).gameObject);
         yield return StartCoroutine(FindObjectOfType<FadeManager>().Fade(fadeInfo));
 
         yield return new WaitForSeconds(1.0f);
@@ -105,6 +106,7 @@ public class ScreenManager : MonoBehaviour {
         fadeInfo.fadingObjects.Clear();
         fadeInfo.fadingObjects.Add(quote.transform.GetChild(0).gameObject);
         fadeInfo.fadingObjects.Add(quote.transform.GetChild(1).gameObject);
+        fadeInfo.fadingObjects.Add(quote.transform.GetChild(2).gameObject);
         yield return StartCoroutine(FindObjectOfType<FadeManager>().Fade(fadeInfo));
     }
 

@@ -418,7 +418,7 @@ public class SpiritTextsManager : MonoBehaviour {
     }
 
     void GamepadUse() {
-        if (icons[0].GetComponent<DraggablePower>().dragEnabled) {
+        if (icons[0].GetComponent<DraggablePower>().dragEnabled && selectedUiItem.GetComponent<DraggablePower>() != null) {
             // If dragging is disabled then don't do anything since clicking will lead to beginning of the game.
             FindObjectOfType<ControllerManager>().SetGrabPointer();
             selectedUiItem.GetComponent<DraggablePower>().Use();

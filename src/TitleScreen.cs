@@ -101,6 +101,9 @@ public class TitleScreen : MonoBehaviour
 
         pageLeft.mainMenu.GetComponent<TextMeshProUGUI>().text = texts.options[14];
         pageLeft.mainMenu.GetComponent<TextMeshProUGUI>().font = FindObjectOfType<LocalizableTextsManager>().GetLocalizableFont(FontId.MENU_ITEM);
+        // The main-menu text may keep the clicked style from an earlier score page.
+        mainMenuTextSelected = false;
+        MainMenuTextUnselected();
 
         // fade
         FadeInfo fadeInfo = new FadeInfo(false, 1.0f, true);

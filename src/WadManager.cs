@@ -172,20 +172,20 @@ public class WadManager : MonoBehaviour
 
     public string GetFileDate(int index)
     {
-        string path = Directory.GetFiles(GetWadPath(), "*.wad")[index];
+        string path = slots[index];
         if(IsFileEmpty(path))
         {
             return null;
         }
 
-        DateTime dt = File.GetLastAccessTime(path);
+        DateTime dt = File.GetLastWriteTime(path);
 
         return dt.ToShortDateString() + " " + dt.ToShortTimeString();
     }
 
     public bool IsFileEmpty(int index)
     {
-        string path = Directory.GetFiles(GetWadPath(), "*.wad")[index];
+        string path = slots[index];
         return IsFileEmpty(path);
     }
 
@@ -198,8 +198,10 @@ public class WadManager : MonoBehaviour
     public void Load(int index)
     {
         BinaryFormatter formatter = new BinaryFormatter();
-        FileStream stream = File.Open(slots[index], FileMode.Open);
-        wad = (WAD)formatter.Deserialize(stream);
-        stream.Close();
+        formatter.Binder = new WadBinder();
+        using (FileStream stream = File.Open(slots[index], FileMode.Open))
+        {
+            wad = (WAD)formatter.Deserialize(stream);
+        }
     }
 }

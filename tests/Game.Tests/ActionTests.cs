@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -82,6 +83,40 @@ public class ActionTests : GameTest
         Assert.Equal(new[] { "The cartographer" }, Choices());
         Assert.Equal(new[] { 6, 5 }, game.playerState.items.Select(i => i.index));
         Assert.Equal(17, game.playerState.notes.Count);
+    }
+
+    /// <summary>
+    /// The garden's paragraph with an item given before its ingredients and occult powers.
+    /// </summary>
+    [Fact]
+    public void IngredientsGivenAfterAnotherActionAreTheOnesThatFadeInLast()
+    {
+        string resources = Path.Combine(dataPath, "Resources");
+        foreach (string file in Directory.GetFiles(Resources.root, "*", SearchOption.AllDirectories))
+        {
+            string copy = resources + file.Substring(Resources.root.Length);
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
+        string garden = resources + "/Data/Paragraphs/p022.json";
+        File.WriteAllText(garden, File.ReadAllText(garden).Replace("\"actions\": [", "\"actions\": [{\"type\": 1, \"arguments\": [4]}, "));
+        string root = Resources.root;
+        Resources.root = resources;
+        try
+        {
+            ReachTheCartographer();
+            Go("The garden");
+            ActionIcon().GetComponent<Icon>().Click();
+
+            IngredientIconsManager icons = game.ingredientIconsManager;
+            Assert.True(Frames.RunUntil(() => icons.ingredientIcons[0].gameObject.activeSelf));
+            Assert.True(icons.occultPowerIcons[3].gameObject.activeSelf);
+            Settle();
+        }
+        finally
+        {
+            Resources.root = root;
+        }
     }
 
     [Fact]

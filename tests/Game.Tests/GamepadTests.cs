@@ -169,6 +169,23 @@ public class GamepadTests : GameTest
     }
 
     [Fact]
+    public void UseOnASpiritsNameGrabsNothing()
+    {
+        PlugInAndChooseTheGamepad();
+        ReachTheCartographer();
+        Go("The apparition");
+        PressActionButton();
+
+        Push(Vector2.right);
+        Push(Vector2.right);
+        Push(new Vector2(0, 1));
+        Assert.Same(game.spiritTextsManager.gameObject, ControllerManager.currentTarget);
+        Press(pad.buttonWest);
+
+        Assert.NotSame(game.scene.controllerManager.grabPointer, game.scene.controllerManager.pointer.GetComponent<Image>().sprite);
+    }
+
+    [Fact]
     public void RemovingTheGamepadReturnsToTheMouseAndSavesIt()
     {
         PlugInAndChooseTheGamepad();

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -49,10 +51,18 @@ public class SaveSlotTests : SceneTest
     [Fact]
     public void SavedSlotShowsItsDateAndLoadsBackTheSameGame()
     {
-        Scene scene = OpenSlots(s => SaveInto(s.wadManager, 1));
+        DateTime saved = new DateTime(2026, 3, 1, 9, 30, 0);
+        Scene scene = OpenSlots(s =>
+        {
+            SaveInto(s.wadManager, 1);
+            // Saved on the first of March and read since.
+            string path = Directory.GetFiles(dataPath + "/WADS", "*.wad")[1];
+            File.SetLastWriteTime(path, saved);
+            File.SetLastAccessTime(path, DateTime.Now);
+        });
 
         Assert.Equal("Empty", SlotText(scene, 0));
-        Assert.Equal(File.GetLastAccessTime(Directory.GetFiles(dataPath + "/WADS", "*.wad")[1]).ToShortDateString(), SlotText(scene, 1).Split(' ')[0]);
+        Assert.Equal(saved.ToShortDateString() + " " + saved.ToShortTimeString(), SlotText(scene, 1));
         Assert.True(scene.fileSelectionPage.buttons[1].activeSelf);
         Assert.False(scene.wadManager.IsFileEmpty(1));
         Assert.True(scene.wadManager.IsFileEmpty(2));
@@ -67,6 +77,25 @@ public class SaveSlotTests : SceneTest
         Assert.Equal(ActionType.ADD_ITEM, wad.delayedActions[0].type);
         Assert.Equal(new[] { 5 }, wad.delayedActions[0].arguments);
         Assert.Equal(PageType.NOTES, wad.currentPage);
+    }
+
+    [Fact]
+    public void ASlotHoldingSomethingElseIsRefusedAndCanStillBeDeleted()
+    {
+        Scene scene = OpenSlots(s =>
+        {
+            s.wadManager.InitSlots();
+            using (FileStream file = File.Create(Directory.GetFiles(dataPath + "/WADS", "*.wad")[0]))
+            {
+                new BinaryFormatter().Serialize(file, new Choice(3, "The well"));
+            }
+        });
+
+        Assert.Throws<SerializationException>(() => scene.wadManager.Load(0));
+
+        scene.fileSelectionPage.buttons[0].GetComponent<Icon>().Click();
+        scene.popup.okButton.GetComponent<Icon>().Click();
+        Assert.True(scene.wadManager.IsFileEmpty(0));
     }
 
     [Fact]

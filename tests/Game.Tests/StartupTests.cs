@@ -24,6 +24,19 @@ public class StartupTests : SceneTest
     }
 
     [Fact]
+    public void TheQuotesLastLineFadesInAndOutWithTheSecond()
+    {
+        Scene scene = Scene.Build();
+        scene.Start();
+
+        Assert.True(Frames.RunUntil(() => scene.quote[1].gameObject.activeSelf && scene.quote[1].color.a == 1));
+        Assert.True(scene.quote[2].gameObject.activeSelf);
+        Assert.Equal(1, scene.quote[2].color.a);
+        Assert.True(Frames.RunUntil(() => !scene.quote[1].gameObject.activeSelf));
+        Assert.False(scene.quote[2].gameObject.activeSelf);
+    }
+
+    [Fact]
     public void SecondStartAppliesTheSettingsSavedByTheFirst()
     {
         Scene first = StartUp();
