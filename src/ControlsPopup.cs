@@ -16,12 +16,12 @@ public class ControlsPopup : UnityEngine.MonoBehaviour
         gameObject.SetActive(value: true);
         background.SetActive(value: true);
         UnityEngine.Object.FindObjectOfType<InputManager>().DisableAll();
-        System.Collections.Generic.List<string> list = UnityEngine.Object.FindObjectOfType<LocalizableTextsManager>().GetLocalizableTexts().controls;
+        System.Collections.Generic.List<string> controls = UnityEngine.Object.FindObjectOfType<LocalizableTextsManager>().GetLocalizableTexts().controls;
         // Walks the text fields, so the localized controls list must hold at least texts.Count
         // entries or indexing throws.
         for (int i = 0; i < texts.Count; i++)
         {
-            texts[i].text = list[i];
+            texts[i].text = controls[i];
             texts[i].font = UnityEngine.Object.FindObjectOfType<LocalizableTextsManager>().GetLocalizableFont(FontId.NORMAL);
         }
         if (ControllerManager.IsGamepadEnabled())

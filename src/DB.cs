@@ -98,11 +98,11 @@ public class DB : UnityEngine.MonoBehaviour
         }
 
         powers = new PowerData[JSONManager.currentJson.powers.Count];
-        for (int num = 0; num < powers.Length; num++)
+        for (int i = 0; i < powers.Length; i++)
         {
-            powers[num] = new PowerData();
-            powers[num].index = num;
-            powers[num].name = JSONManager.currentJson.powers[num];
+            powers[i] = new PowerData();
+            powers[i].index = i;
+            powers[i].name = JSONManager.currentJson.powers[i];
         }
     }
 }

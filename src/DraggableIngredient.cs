@@ -89,27 +89,27 @@ public class DraggableIngredient : UnityEngine.MonoBehaviour, UnityEngine.EventS
         HideToolTip();
         PlayerState playerState = UnityEngine.Object.FindObjectOfType<PlayerState>();
         int ingredientIndex = UnityEngine.Object.FindObjectOfType<IngredientIconsManager>().GetIngredientIndex(GetComponent<Icon>());
-        string text;
-        string text2;
+        string title;
+        string description;
         // An index of -1 means the icon is not an ingredient, so it is looked up as an occult
         // power instead.
         if (ingredientIndex != -1)
         {
-            text = playerState.ingredients[ingredientIndex].name;
-            text2 = playerState.ingredients[ingredientIndex].description;
+            title = playerState.ingredients[ingredientIndex].name;
+            description = playerState.ingredients[ingredientIndex].description;
         }
         else
         {
             ingredientIndex = UnityEngine.Object.FindObjectOfType<IngredientIconsManager>().GetOccultPowerIndex(GetComponent<Icon>());
-            text = playerState.occultPowers[ingredientIndex].name;
-            text2 = playerState.occultPowers[ingredientIndex].description;
+            title = playerState.occultPowers[ingredientIndex].name;
+            description = playerState.occultPowers[ingredientIndex].description;
         }
         Popup popup = UnityEngine.Object.FindObjectOfType<Popup>(includeInactive: true);
         popup.gameObject.SetActive(value: true);
         popup.Show(new PopupOptions
         {
-            title = text,
-            text = text2,
+            title = title,
+            text = description,
             alignment = TMPro.TextAlignmentOptions.Center,
             type = PopupType.OK,
             target1 = null,
@@ -189,18 +189,18 @@ public class DraggableIngredient : UnityEngine.MonoBehaviour, UnityEngine.EventS
             {
                 continue;
             }
-            Icon componentInChildren = blendsManager.slots[i].GetComponentInChildren<Icon>(includeInactive: true);
+            Icon slotIcon = blendsManager.slots[i].GetComponentInChildren<Icon>(includeInactive: true);
             // A slot already holding an icon has that icon sent back before this one takes its
             // place.
-            if (componentInChildren != null)
+            if (slotIcon != null)
             {
                 if (UnityEngine.Object.FindObjectOfType<GameScreen>().CurrentPage() == PageType.INGREDIENTS)
                 {
-                    UnityEngine.Object.FindObjectOfType<IngredientIconsManager>().Show(componentInChildren);
+                    UnityEngine.Object.FindObjectOfType<IngredientIconsManager>().Show(slotIcon);
                 }
                 else
                 {
-                    componentInChildren.GetComponent<DraggableIngredient>().ResetIcon();
+                    slotIcon.GetComponent<DraggableIngredient>().ResetIcon();
                 }
             }
             GetComponent<UnityEngine.RectTransform>().SetParent(blendsManager.slots[i].GetComponent<UnityEngine.RectTransform>());
@@ -253,67 +253,67 @@ public class DraggableIngredient : UnityEngine.MonoBehaviour, UnityEngine.EventS
         BlendsManager blendsManager = UnityEngine.Object.FindObjectOfType<BlendsManager>();
         // Closest slot so far; a slot is only picked when it lies within 0.05 of the screen size
         // from the icon.
-        float num = float.PositiveInfinity;
-        int num2 = -1;
+        float closestDistance = float.PositiveInfinity;
+        int closestSlot = -1;
         if (UnityEngine.Object.FindObjectOfType<IngredientIconsManager>(includeInactive: true).IsIngredientIcon(GetComponent<Icon>()))
         {
             // Positions are divided by the screen size so the 0.05 snap radius is the same share
             // of the screen at any resolution.
-            UnityEngine.Vector2 a = new UnityEngine.Vector2(GetComponent<UnityEngine.RectTransform>().position.x / (float)UnityEngine.Screen.width, GetComponent<UnityEngine.RectTransform>().position.y / (float)UnityEngine.Screen.height);
+            UnityEngine.Vector2 iconPosition = new UnityEngine.Vector2(GetComponent<UnityEngine.RectTransform>().position.x / UnityEngine.Screen.width, GetComponent<UnityEngine.RectTransform>().position.y / UnityEngine.Screen.height);
             // Ingredients may only go into slots 1 and 2; slot 0 is reserved for the occult power
             // below.
             for (int i = 1; i < 3; i++)
             {
-                UnityEngine.Vector2 b = new UnityEngine.Vector2(blendsManager.slots[i].GetComponent<UnityEngine.RectTransform>().position.x / (float)UnityEngine.Screen.width, blendsManager.slots[i].GetComponent<UnityEngine.RectTransform>().position.y / (float)UnityEngine.Screen.height);
-                float num3 = UnityEngine.Vector2.Distance(a, b);
-                if (num3 < 0.05f && num3 < num)
+                UnityEngine.Vector2 slotPosition = new UnityEngine.Vector2(blendsManager.slots[i].GetComponent<UnityEngine.RectTransform>().position.x / UnityEngine.Screen.width, blendsManager.slots[i].GetComponent<UnityEngine.RectTransform>().position.y / UnityEngine.Screen.height);
+                float distance = UnityEngine.Vector2.Distance(iconPosition, slotPosition);
+                if (distance < 0.05f && distance < closestDistance)
                 {
-                    num = num3;
-                    num2 = i;
+                    closestDistance = distance;
+                    closestSlot = i;
                 }
             }
             // Resets every ingredient slot to its resting state first, so only the nearest one
             // shows a ghost.
             for (int j = 1; j < 3; j++)
             {
-                Icon componentInChildren = blendsManager.slots[j].GetComponentInChildren<Icon>(includeInactive: true);
-                if (componentInChildren != null)
+                Icon slotIcon = blendsManager.slots[j].GetComponentInChildren<Icon>(includeInactive: true);
+                if (slotIcon != null)
                 {
-                    componentInChildren.gameObject.SetActive(value: true);
+                    slotIcon.gameObject.SetActive(value: true);
                 }
                 blendsManager.HideGhost(j);
             }
-            if (num2 != -1)
+            if (closestSlot != -1)
             {
-                Icon componentInChildren2 = blendsManager.slots[num2].GetComponentInChildren<Icon>(includeInactive: true);
-                if (componentInChildren2 != null)
+                Icon slotIcon = blendsManager.slots[closestSlot].GetComponentInChildren<Icon>(includeInactive: true);
+                if (slotIcon != null)
                 {
-                    componentInChildren2.gameObject.SetActive(value: false);
+                    slotIcon.gameObject.SetActive(value: false);
                 }
-                blendsManager.ShowGhost(num2, GetComponent<UnityEngine.UI.Image>().sprite);
+                blendsManager.ShowGhost(closestSlot, GetComponent<UnityEngine.UI.Image>().sprite);
             }
         }
         else
         {
-            float num4 = GetComponent<UnityEngine.RectTransform>().position.x / (float)UnityEngine.Screen.width;
-            float num5 = GetComponent<UnityEngine.RectTransform>().position.y / (float)UnityEngine.Screen.height;
-            float num6 = blendsManager.slots[0].GetComponent<UnityEngine.RectTransform>().position.x / (float)UnityEngine.Screen.width;
-            float num7 = blendsManager.slots[0].GetComponent<UnityEngine.RectTransform>().position.y / (float)UnityEngine.Screen.height;
-            if (UnityEngine.Vector2.Distance(new UnityEngine.Vector2(num4, num5), new UnityEngine.Vector2(num6, num7)) < 0.05f)
+            float iconX = GetComponent<UnityEngine.RectTransform>().position.x / UnityEngine.Screen.width;
+            float iconY = GetComponent<UnityEngine.RectTransform>().position.y / UnityEngine.Screen.height;
+            float slotX = blendsManager.slots[0].GetComponent<UnityEngine.RectTransform>().position.x / UnityEngine.Screen.width;
+            float slotY = blendsManager.slots[0].GetComponent<UnityEngine.RectTransform>().position.y / UnityEngine.Screen.height;
+            if (UnityEngine.Vector2.Distance(new UnityEngine.Vector2(iconX, iconY), new UnityEngine.Vector2(slotX, slotY)) < 0.05f)
             {
-                Icon componentInChildren3 = blendsManager.slots[0].GetComponentInChildren<Icon>(includeInactive: true);
-                if (componentInChildren3 != null)
+                Icon slotIcon = blendsManager.slots[0].GetComponentInChildren<Icon>(includeInactive: true);
+                if (slotIcon != null)
                 {
-                    componentInChildren3.gameObject.SetActive(value: false);
+                    slotIcon.gameObject.SetActive(value: false);
                 }
                 blendsManager.ShowGhost(0, GetComponent<UnityEngine.UI.Image>().sprite);
             }
             else
             {
-                Icon componentInChildren4 = blendsManager.slots[0].GetComponentInChildren<Icon>(includeInactive: true);
-                if (componentInChildren4 != null)
+                Icon slotIcon = blendsManager.slots[0].GetComponentInChildren<Icon>(includeInactive: true);
+                if (slotIcon != null)
                 {
-                    componentInChildren4.gameObject.SetActive(value: true);
+                    slotIcon.gameObject.SetActive(value: true);
                 }
                 blendsManager.HideGhost(0);
             }
@@ -350,10 +350,10 @@ public class DraggableIngredient : UnityEngine.MonoBehaviour, UnityEngine.EventS
         // Alpha falls linearly from 1 to 0 over 0.25 s; time is read before it is advanced, so the
         // first frame draws at full alpha.
         duration = 0.25f;
-        float a = UnityEngine.Mathf.Lerp(1f, 0f, time / duration);
+        float alpha = UnityEngine.Mathf.Lerp(1f, 0f, time / duration);
         time += UnityEngine.Time.deltaTime;
-        UnityEngine.UI.Image component = GetComponent<UnityEngine.UI.Image>();
-        component.color = new UnityEngine.Vector4(component.color.r, component.color.g, component.color.b, a);
+        UnityEngine.UI.Image image = GetComponent<UnityEngine.UI.Image>();
+        image.color = new UnityEngine.Vector4(image.color.r, image.color.g, image.color.b, alpha);
         if (!(time >= duration))
         {
             return;
