@@ -1781,15 +1781,15 @@ public class GameScreen : MonoBehaviour
             Transform selectedLanguageTable = null;
             // Table children 1 to 4 are per-language copies. Any language other than 2, 3 or 4
             // uses child 1.
-            if (FindObjectOfType<OptionsPage>().Settings().language == 2)
+            if (FindObjectOfType<OptionsPage>().Settings().language == (int)Language.SIMPLIFIED_CHINESE)
             {
                 selectedLanguageTable = pageLeft.table.transform.GetChild(2);
             }
-            else if (FindObjectOfType<OptionsPage>().Settings().language == 3)
+            else if (FindObjectOfType<OptionsPage>().Settings().language == (int)Language.TRADITIONAL_CHINESE)
             {
                 selectedLanguageTable = pageLeft.table.transform.GetChild(3);
             }
-            else if (FindObjectOfType<OptionsPage>().Settings().language == 4)
+            else if (FindObjectOfType<OptionsPage>().Settings().language == (int)Language.CYRILLIC)
             {
                 selectedLanguageTable = pageLeft.table.transform.GetChild(4);
             }
@@ -2714,15 +2714,15 @@ public class GameScreen : MonoBehaviour
             fadeInfo.fadingObjects.Add(pageLeft.table);
             fadeInfo.fadingObjects.Add(pageLeft.table.transform.GetChild(0).gameObject);
             Transform selectedLanguageTable = null;
-            if (FindObjectOfType<OptionsPage>().Settings().language == 2)
+            if (FindObjectOfType<OptionsPage>().Settings().language == (int)Language.SIMPLIFIED_CHINESE)
             {
                 selectedLanguageTable = pageLeft.table.transform.GetChild(2);
             }
-            else if (FindObjectOfType<OptionsPage>().Settings().language == 3)
+            else if (FindObjectOfType<OptionsPage>().Settings().language == (int)Language.TRADITIONAL_CHINESE)
             {
                 selectedLanguageTable = pageLeft.table.transform.GetChild(3);
             }
-            else if (FindObjectOfType<OptionsPage>().Settings().language == 4)
+            else if (FindObjectOfType<OptionsPage>().Settings().language == (int)Language.CYRILLIC)
             {
                 selectedLanguageTable = pageLeft.table.transform.GetChild(4);
             }

@@ -45,12 +45,12 @@ public class LocalizableTextsManager : MonoBehaviour
     public bool IsChineseFont()
     {
         int language = FindObjectOfType<OptionsPage>().Settings().language;
-        return language == 2 || language == 3;
+        return language == (int)Language.SIMPLIFIED_CHINESE || language == (int)Language.TRADITIONAL_CHINESE;
     }
 
     public bool IsRussianFont()
     {
-        return FindObjectOfType<OptionsPage>().Settings().language == 4;
+        return FindObjectOfType<OptionsPage>().Settings().language == (int)Language.CYRILLIC;
     }
 
     /// <summary>
@@ -83,7 +83,7 @@ public class LocalizableTextsManager : MonoBehaviour
                         return fonts[2];   
                 }
                 break;
-            case 2:
+            case (int)Language.SIMPLIFIED_CHINESE:
                 switch (fontId)
                 {
                     case FontId.NORMAL:
@@ -94,7 +94,7 @@ public class LocalizableTextsManager : MonoBehaviour
                     default:
                         return fonts[3];
                 }
-            case 3:
+            case (int)Language.TRADITIONAL_CHINESE:
                 switch (fontId)
                 {
                     case FontId.NORMAL:
@@ -105,7 +105,7 @@ public class LocalizableTextsManager : MonoBehaviour
                     default:
                         return fonts[5];
                 }
-            case 4:
+            case (int)Language.CYRILLIC:
                 switch (fontId)
                 {
                     case FontId.NORMAL:
@@ -131,11 +131,11 @@ public class LocalizableTextsManager : MonoBehaviour
         {
             case 0:
             case 1:
-            case 4:
+            case (int)Language.CYRILLIC:
                 return fonts[0];
-            case 2:
+            case (int)Language.SIMPLIFIED_CHINESE:
                 return fonts[3];
-            case 3:
+            case (int)Language.TRADITIONAL_CHINESE:
                 return fonts[5];
         }
         return fonts[0];     

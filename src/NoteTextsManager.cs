@@ -132,13 +132,13 @@ public class NoteTextsManager : MonoBehaviour {
             Transform footNotes = null;
             // Languages 2, 3 and 4 use table children 1, 2 and 3 for their footnotes. Any other
             // language uses child 0. HideDescription relies on the same mapping.
-            if (FindObjectOfType<OptionsPage>().Settings().language == 2) {
+            if (FindObjectOfType<OptionsPage>().Settings().language == (int)Language.SIMPLIFIED_CHINESE) {
                 footNotes = table.transform.GetChild(1).transform;
             }
-            else if (FindObjectOfType<OptionsPage>().Settings().language == 3) {
+            else if (FindObjectOfType<OptionsPage>().Settings().language == (int)Language.TRADITIONAL_CHINESE) {
                 footNotes = table.transform.GetChild(2).transform;
             }
-            else if (FindObjectOfType<OptionsPage>().Settings().language == 4) {
+            else if (FindObjectOfType<OptionsPage>().Settings().language == (int)Language.CYRILLIC) {
                 footNotes = table.transform.GetChild(3).transform;
             }
             else {
@@ -311,13 +311,13 @@ public class NoteTextsManager : MonoBehaviour {
 		if (table.activeSelf) {
 			fadeInfo.fadingObjects.Add(table);
             Transform footNotes = null;
-            if (FindObjectOfType<OptionsPage>().Settings().language == 2) {
+            if (FindObjectOfType<OptionsPage>().Settings().language == (int)Language.SIMPLIFIED_CHINESE) {
                 footNotes = table.transform.GetChild(1).transform;
             }
-            else if (FindObjectOfType<OptionsPage>().Settings().language == 3) {
+            else if (FindObjectOfType<OptionsPage>().Settings().language == (int)Language.TRADITIONAL_CHINESE) {
                 footNotes = table.transform.GetChild(2).transform;
             }
-            else if (FindObjectOfType<OptionsPage>().Settings().language == 4) {
+            else if (FindObjectOfType<OptionsPage>().Settings().language == (int)Language.CYRILLIC) {
                 footNotes = table.transform.GetChild(3).transform;
             }
             else {

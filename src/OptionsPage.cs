@@ -159,7 +159,7 @@ public class OptionsPage : MonoBehaviour
         tutorialOn.Init(true);
         tutorialOff.Init(false);
 
-        settings.input = 0;
+        settings.input = (int)DeviceType.MOUSE;
 
         // Language indices must match the order used by JSONManager and LocalizableTextsManager;
         // any system language not listed falls back to 0.
@@ -169,15 +169,15 @@ public class OptionsPage : MonoBehaviour
         }
         else if (Application.systemLanguage == SystemLanguage.ChineseSimplified)
         {
-            settings.language = 2;
+            settings.language = (int)Language.SIMPLIFIED_CHINESE;
         }
         else if (Application.systemLanguage == SystemLanguage.ChineseTraditional)
         {
-            settings.language = 3;
+            settings.language = (int)Language.TRADITIONAL_CHINESE;
         }
         else if (Application.systemLanguage == SystemLanguage.Russian)
         {
-            settings.language = 4;
+            settings.language = (int)Language.CYRILLIC;
         }
         else
         {
@@ -345,12 +345,12 @@ public class OptionsPage : MonoBehaviour
             else
             {
                 gamepadText.color = disabledColor;
-                if (settings.input == 1)
+                if (settings.input == (int)DeviceType.GAMEPAD)
                 {
-                    settings.input = 0;
+                    settings.input = (int)DeviceType.MOUSE;
                 }
             }
-            currentInputMenuItem = settings.input == 0 ? mouseText.gameObject : gamepadText.gameObject;
+            currentInputMenuItem = settings.input == (int)DeviceType.MOUSE ? mouseText.gameObject : gamepadText.gameObject;
             StartCoroutine(ShowSubMenu(inputMenu));
         }
         else if (optionItem.name == "Language")
@@ -395,10 +395,10 @@ public class OptionsPage : MonoBehaviour
         // InputMenuItemSelected and InputMenuItemUnselected.
         if (subMenu == inputMenu)
         {
-            mouseText.fontSize = settings.input == 0 ? 32 : 28;
-            mouseText.fontStyle = settings.input == 0 ? FontStyles.Bold : FontStyles.Normal;
-            gamepadText.fontSize = settings.input == 1 ? 32 : 28;
-            gamepadText.fontStyle = settings.input == 1 ? FontStyles.Bold : FontStyles.Normal;
+            mouseText.fontSize = settings.input == (int)DeviceType.MOUSE ? 32 : 28;
+            mouseText.fontStyle = settings.input == (int)DeviceType.MOUSE ? FontStyles.Bold : FontStyles.Normal;
+            gamepadText.fontSize = settings.input == (int)DeviceType.GAMEPAD ? 32 : 28;
+            gamepadText.fontStyle = settings.input == (int)DeviceType.GAMEPAD ? FontStyles.Bold : FontStyles.Normal;
         }
 
         // The same FadeInfo is reused for the fade-in; its list must be cleared or the old objects
@@ -668,8 +668,8 @@ public class OptionsPage : MonoBehaviour
     private void PopupInputOk()
     {
         InputMenuItemUnselected(currentInputMenuItem == mouseText.gameObject ? gamepadText.gameObject : mouseText.gameObject);
-        settings.input = (currentInputMenuItem == mouseText.gameObject ? 0 : 1);
-        if (settings.input == 0)
+        settings.input = (currentInputMenuItem == mouseText.gameObject ? (int)DeviceType.MOUSE : (int)DeviceType.GAMEPAD);
+        if (settings.input == (int)DeviceType.MOUSE)
         {
             FindObjectOfType<ControllerManager>().DisableGamepad();
             FindObjectOfType<ControllerManager>().EnableMouse();
@@ -691,7 +691,7 @@ public class OptionsPage : MonoBehaviour
     private void PopupInputCancel()
     {
         UnsetCurrentInputMenuItem();
-        currentInputMenuItem = settings.input == 0 ? mouseText.gameObject : gamepadText.gameObject;
+        currentInputMenuItem = settings.input == (int)DeviceType.MOUSE ? mouseText.gameObject : gamepadText.gameObject;
     }
 
     /// <summary>
@@ -1077,7 +1077,7 @@ public class OptionsPage : MonoBehaviour
     {
         if (settings != null)
         {
-            settings.input = 0;
+            settings.input = (int)DeviceType.MOUSE;
             SaveCurrentSettings();
         }
         if (inputMenu.activeSelf)

@@ -56,11 +56,11 @@ public class ScreenManager : MonoBehaviour {
         }
         else
         {
-            // Without a gamepad, a saved input setting of 1 is reset to 0 and saved, and the mouse
+            // Without a gamepad, a saved GAMEPAD input is reset to MOUSE and saved, and the mouse
             // is enabled instead.
-            if (FindObjectOfType<OptionsPage>().Settings().input == 1)
+            if (FindObjectOfType<OptionsPage>().Settings().input == (int)DeviceType.GAMEPAD)
             {
-                FindObjectOfType<OptionsPage>().Settings().input = 0;
+                FindObjectOfType<OptionsPage>().Settings().input = (int)DeviceType.MOUSE;
                 FindObjectOfType<OptionsPage>().SaveCurrentSettings();
             }
             FindObjectOfType<ControllerManager>().EnableMouse();

@@ -306,10 +306,10 @@ public class SpiritTextsManager : MonoBehaviour {
         
         // Languages 2 and 3 use their own seal sprite sets indexed by spiritData.index; seals[6]
         // is the placeholder for an unknown seal.
-        if (FindObjectOfType<OptionsPage>().Settings().language == 2) {
+        if (FindObjectOfType<OptionsPage>().Settings().language == (int)Language.SIMPLIFIED_CHINESE) {
             // If unknownData is 1 and evocation sheet is not displayed.
             sealImage.GetComponent<Image>().sprite = (spiritData.unknownData == 1 && !parapraphShown) ? seals[6] : simplifiedChineseSeals[spiritData.index];
-        } else if (FindObjectOfType<OptionsPage>().Settings().language == 3) {
+        } else if (FindObjectOfType<OptionsPage>().Settings().language == (int)Language.TRADITIONAL_CHINESE) {
             sealImage.GetComponent<Image>().sprite = (spiritData.unknownData == 1 && !parapraphShown) ? seals[6] : traditionalChineseSeals[spiritData.index];
         } else {
             sealImage.GetComponent<Image>().sprite = (spiritData.unknownData == 1 && !parapraphShown) ? seals[6] : seals[spiritData.index];
