@@ -238,7 +238,7 @@ public class EvocationNameManager : MonoBehaviour {
 	
 	private IEnumerator UpdatePointer(bool animate) {
         // Offsets the pointer 10 units right and 10 down from the item's centre.
-        Vector2 pos = (Vector2)(selectedUiItem.transform.position + new Vector3(10.0f, -10.0f, 0.0f));
+        Vector2 pos = selectedUiItem.transform.position + new Vector3(10.0f, -10.0f, 0.0f);
 
         if (animate) {
             yield return StartCoroutine(FindObjectOfType<ControllerManager>().AnimatePointer(pos));

@@ -211,7 +211,7 @@ public class EvocationPlanetManager : MonoBehaviour {
 	
 	private IEnumerator UpdatePointer(bool animate) {
         // Planets are larger, so the pointer sits 20 units off the centre instead of 10.
-        Vector2 pos = (Vector2)(selectedUiItem.transform.position + new Vector3(20.0f, -20.0f, 0.0f));
+        Vector2 pos = selectedUiItem.transform.position + new Vector3(20.0f, -20.0f, 0.0f);
 
         if (animate) {
             yield return StartCoroutine(FindObjectOfType<ControllerManager>().AnimatePointer(pos));

@@ -1127,7 +1127,7 @@ public class EvocationTowerManager : MonoBehaviour
 				if (selectedTower != -1)
 				{
 					outlines[selectedTower].SetActive(true);
-					StartCoroutine(FindObjectOfType<ControllerManager>().AnimateIcon(selectedUiItem.transform.parent.gameObject, (Vector2)(transform.position + (towers[selectedTower].transform.position - transform.position).normalized * 100.0f)));
+					StartCoroutine(FindObjectOfType<ControllerManager>().AnimateIcon(selectedUiItem.transform.parent.gameObject, transform.position + (towers[selectedTower].transform.position - transform.position).normalized * 100.0f));
 				}
 				return;
 			}

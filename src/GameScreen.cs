@@ -2046,7 +2046,7 @@ public class GameScreen : MonoBehaviour
         GameObject icon = pageLeft.pageButton.transform.Find("Icon").gameObject;
         GameObject disabledIcon = pageLeft.pageButton.transform.Find("DisabledIcon").gameObject;
         GameObject slot = pageLeft.pageButton.transform.Find("Slot").gameObject;
-        Vector3 originalPosition = (Vector3)pageLeft.pageButton.GetComponent<RectTransform>().anchoredPosition;
+        Vector3 originalPosition = pageLeft.pageButton.GetComponent<RectTransform>().anchoredPosition;
         pageLeft.pageButton.GetComponent<RectTransform>().anchoredPosition = new Vector2(originalPosition.x, -offsetY);
         switch (currentParagraph.actions[0].type)
         {
@@ -3079,7 +3079,7 @@ public class GameScreen : MonoBehaviour
         Map labyrinth = maps[currentMapIndex];
         Vector3 distance = labyrinth.background.transform.parent.position - labyrinth.backgrounds[locationIndex].transform.position;
         distance = new Vector3(1920 * distance.x / Screen.width, 1080 * distance.y / Screen.height);
-        yield return StartCoroutine(labyrinth.background.GetComponent<Zoomable>().MoveToPosition((Vector2)(labyrinth.background.GetComponent<RectTransform>().localPosition + distance)));
+        yield return StartCoroutine(labyrinth.background.GetComponent<Zoomable>().MoveToPosition(labyrinth.background.GetComponent<RectTransform>().localPosition + distance));
     }
     IEnumerator AddMapLocation(List<int> indexes, int moveToLocationIndex)
     {
