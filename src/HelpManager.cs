@@ -177,12 +177,11 @@ public class HelpManager : MonoBehaviour
     IEnumerator UpdatePointer(bool animate)
     {
         // Offsets the gamepad pointer down and to the right of the item's position.
-        var pos = selectedUiItem.transform.position + new Vector3(20f, -20f, 0f);
-        var posV2 = (Vector2) pos;
+        Vector2 pos = selectedUiItem.transform.position + new Vector3(20f, -20f, 0f);
 
         if (animate)
         {
-            yield return StartCoroutine(FindObjectOfType<ControllerManager>().AnimatePointer(posV2));
+            yield return StartCoroutine(FindObjectOfType<ControllerManager>().AnimatePointer(pos));
 
             // Selects by message once the animation ends, so the highlight appears when the
             // pointer arrives.
@@ -190,7 +189,7 @@ public class HelpManager : MonoBehaviour
         }
         else
         {
-            FindObjectOfType<ControllerManager>().MovePointer(posV2);
+            FindObjectOfType<ControllerManager>().MovePointer(pos);
         }
     }
 
