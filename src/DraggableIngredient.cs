@@ -2,7 +2,7 @@
 /// Ingredient or occult-power icon that can be hovered for a tooltip, inspected, and dragged into a
 /// blend slot; a drop outside any slot fades it out and returns it home.
 /// </summary>
-public class DraggableIngredient : UnityEngine.MonoBehaviour, UnityEngine.EventSystems.IDragHandler, UnityEngine.EventSystems.IEventSystemHandler
+public class DraggableIngredient : UnityEngine.MonoBehaviour, UnityEngine.EventSystems.IDragHandler
 {
     public UnityEngine.GameObject outline;
 
